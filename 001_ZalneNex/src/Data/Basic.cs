@@ -1,0 +1,6 @@
+namespace ZalneNex.Data
+{
+    class Basic 
+    {
+    }
+}
