@@ -1,4 +1,3 @@
-using ZalneNex.DefDatabase;
 
 namespace ZalneNex.Utility.ChineseCalender
 {
