@@ -44,7 +44,7 @@ namespace ZalneNex.Utility
         public static string GetAppParentPath()
         {
             string str = Application.StartupPath;
-            string[] strs = str.Split('\\');
+            string[] strs = str.Split('\\', Path.DirectorySeparatorChar);
             return strs[strs.Length - 1];
         }
         public static string GetAppParentFullPath()
@@ -119,8 +119,8 @@ namespace ZalneNex.Utility
         /// <returns>软件名称</returns>
         public static string GetAppName()
         {
-            // Takes the text after the last backslash, e.g. "C:\App\Main.exe" gives "Main.exe".
-            return Application.ExecutablePath.Substring(Application.ExecutablePath.LastIndexOf('\\') + 1);
+            // Takes the text after the last backslash (or path separator), e.g. "C:\App\Main.exe" gives "Main.exe".
+            return Application.ExecutablePath.Substring(Application.ExecutablePath.LastIndexOfAny(new[] { '\\', Path.DirectorySeparatorChar }) + 1);
         }
 
 
