@@ -84,38 +84,35 @@ typedef struct { uint32_t cbSize, dwTime; } LASTINPUTINFO;
 typedef struct { unsigned long window; int state, kind; unsigned long til_or_since, idle, eventMask; } XSSInfo;
 
 /* Last keyboard or mouse input of the X session (MIT-SCREEN-SAVER idle time), in milliseconds of
-   CLOCK_MONOTONIC, the clock of Mono's Environment.TickCount. Fails without a display. */
+   CLOCK_MONOTONIC, the clock of Mono's Environment.TickCount. Fails without a display. The display
+   stays open: a new connection counts as activity to the X server. */
 int GetLastInputInfo(LASTINPUTINFO *plii)
 {
-    static void *x11, *xss;
-    void *(*open)(const char *), *(*alloc)(void);
-    int (*query)(void *, unsigned long, XSSInfo *), (*close)(void *), ok = 0;
-    void *dpy;
-    unsigned long (*root)(void *);
+    static void *dpy, *(*alloc)(void);
+    static int (*query)(void *, unsigned long, XSSInfo *);
+    static unsigned long (*root)(void *);
     XSSInfo *info;
     struct timespec ts;
+    int ok = 0;
 
     if (!plii || plii->cbSize != sizeof *plii)
         return 0;
-    if (!x11) x11 = dlopen("libX11.so.6", RTLD_NOW);
-    if (!xss) xss = dlopen("libXss.so.1", RTLD_NOW);
-    if (!x11 || !xss)
-        return 0;
-    open = (void *(*)(const char *))dlsym(x11, "XOpenDisplay");
-    close = (int (*)(void *))dlsym(x11, "XCloseDisplay");
-    alloc = (void *(*)(void))dlsym(xss, "XScreenSaverAllocInfo");
-    query = (int (*)(void *, unsigned long, XSSInfo *))dlsym(xss, "XScreenSaverQueryInfo");
-    dpy = open(NULL);
-    if (!dpy)
-        return 0;
-    info = alloc();
-    root = (unsigned long (*)(void *))dlsym(x11, "XDefaultRootWindow");
+    pthread_mutex_lock(&lock);
+    if (!dpy) {
+        void *x11 = dlopen("libX11.so.6", RTLD_NOW), *xss = dlopen("libXss.so.1", RTLD_NOW);
+        void *(*open)(const char *) = x11 ? (void *(*)(const char *))dlsym(x11, "XOpenDisplay") : NULL;
+        root = x11 ? (unsigned long (*)(void *))dlsym(x11, "XDefaultRootWindow") : NULL;
+        alloc = xss ? (void *(*)(void))dlsym(xss, "XScreenSaverAllocInfo") : NULL;
+        query = xss ? (int (*)(void *, unsigned long, XSSInfo *))dlsym(xss, "XScreenSaverQueryInfo") : NULL;
+        dpy = open && root && alloc && query ? open(NULL) : NULL;
+    }
+    info = dpy ? alloc() : NULL;
     if (info && query(dpy, root(dpy), info)) {
         clock_gettime(CLOCK_MONOTONIC, &ts);
         plii->dwTime = (uint32_t)((uint64_t)ts.tv_sec * 1000 + ts.tv_nsec / 1000000 - info->idle);
         ok = 1;
     }
+    pthread_mutex_unlock(&lock);
     free(info);
-    close(dpy);
     return ok;
 }

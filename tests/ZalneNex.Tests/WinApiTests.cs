@@ -38,6 +38,7 @@ namespace ZalneNex.Tests
         [Fact]
         public void ClipboardKeepsTheCopiedText()
         {
+            Assert.True(DlClipboard.CopyTextToClipboard("first"));
             Assert.True(DlClipboard.CopyTextToClipboard("剪贴板 text"));
             Assert.True(OpenClipboard(IntPtr.Zero));
             try
