@@ -478,7 +478,8 @@ EXEC sp_attach_db @dbname = @name,
 
                     SqlCommand cmd = conn.CreateCommand();
 
-                    cmd.CommandText = (string.Format("use master SELECT spid,net_library FROM sysprocesses,sysdatabases WHERE sysprocesses.dbid=sysdatabases.dbid AND sysdatabases.Name='7777'"));
+                    cmd.CommandText = "use master SELECT spid,net_library FROM sysprocesses,sysdatabases WHERE sysprocesses.dbid=sysdatabases.dbid AND sysdatabases.Name=@name";
+                    cmd.Parameters.AddWithValue("@name", m_strDbName ?? "");
                     dr = cmd.ExecuteReader();
                     Int16 nTemp;
                     string str;
