@@ -15,8 +15,9 @@ static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 /* A hot key is known by its window and id; the same pair or the same key combination is refused. */
 int RegisterHotKey(void *wnd, int id, unsigned mods, unsigned vk)
 {
-    int i, ok = nkeys < 256;
+    int i, ok;
     pthread_mutex_lock(&lock);
+    ok = nkeys < 256;
     for (i = 0; i < nkeys && ok; i++)
         if ((keys[i].wnd == wnd && keys[i].id == id) || (keys[i].mods == mods && keys[i].vk == vk))
             ok = 0;
