@@ -369,6 +369,8 @@ namespace ZalneNex.Utility
         int m_nClickCount = 0;
         public void add(Control ctrl, string text, bool copyMsg, bool showFile)
         {
+            this.copyMsg = copyMsg;
+            this.showFile = showFile;
             // Re-adding a control only replaces its text. Its MouseDown handler is attached once,
             // so clicks are not counted twice.
             if (dict.ContainsKey(ctrl))
