@@ -2,8 +2,6 @@ using System;
 using DevExpress.XtraEditors;
 using DevExpress.Utils;
 using DevExpress.XtraEditors.Controls;
-using DevExpress.XtraEditors.ViewInfo;
-using DevExpress.XtraEditors.Popup;
 using System.Windows.Forms;
 using System.Reflection;
 using ZalneNex;

@@ -10,13 +10,11 @@ using System.Drawing.Printing;
 using System.Globalization;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.Grid;
-using DevExpress.XtraGrid.Views.Card;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Columns;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.Utils;
-using DevExpress.XtraCharts;
 using DevExpress.XtraPrinting;
 using DevExpress.XtraPrinting.Localization;
 using DevExpress.XtraExport;
@@ -103,7 +101,7 @@ namespace ZalneNex.Dev
                 }
                 catch (Exception e)
                 {
-                    PublicFunc.ShowLog(e, MethodBase.GetCurrentMethod());
+                    ZalneNex.PublicFunc.ShowLog(e, MethodBase.GetCurrentMethod());
                     MessageBox.Show("导出文件失败,请确认文件是否已经被打开?", "出错啦", MessageBoxButtons.OK,
                     MessageBoxIcon.Error);
                 }
@@ -142,7 +140,7 @@ namespace ZalneNex.Dev
                 }
                 catch (Exception e)
                 {
-                    PublicFunc.ShowLog(e, MethodBase.GetCurrentMethod());
+                    ZalneNex.PublicFunc.ShowLog(e, MethodBase.GetCurrentMethod());
                     MessageBox.Show("导出文件失败,请确认文件是否已经被打开?", "出错啦", MessageBoxButtons.OK,
                         MessageBoxIcon.Error);
                 }

@@ -178,5 +178,17 @@ namespace ZalneNex.Dev
                     return;
             }            
         }
+
+        /// <summary>
+        /// 若该菜单项即为指定皮肤，则将其选中并返回true
+        /// </summary>
+        public bool SetCurrSkin(BarItemLink link, string skinName)
+        {
+            BarCheckItem item = link.Item as BarCheckItem;
+            if (item == null || item.Caption != skinName)
+                return false;
+            ChangeCheckedItem(item);
+            return true;
+        }
     }
 }

@@ -1,9 +1,6 @@
 using System.Data.Common;
 using System.Windows.Forms;
 using System.ComponentModel;
-using ZalneNex.Sql;
-using ZalneNex.Log;
-using ZalneNex.Other;
 
 
 namespace ZalneNex.Dev.DevForm
@@ -15,7 +12,7 @@ namespace ZalneNex.Dev.DevForm
     {
         public delegate void PostMessage(MsgInfo info);
         public event PostMessage PostMessageHandler;
-        public enum MsgStatus { msNormal, msComplete,msError, }
+        public enum MsgStatus { msRunning, msComplete,msError, }
         public class MsgInfo
         {
             public int m_nProgress;
@@ -35,7 +32,7 @@ namespace ZalneNex.Dev.DevForm
         {
             // UserState must be a string, or the message is null. The total is the field value,
             // 100 unless a derived class changes it.
-            DoPostMessage(e.ProgressPercentage, m_nTotalCount, e.UserState as string, MsgStatus.msNormal); 
+            DoPostMessage(e.ProgressPercentage, m_nTotalCount, e.UserState as string, MsgStatus.msRunning); 
         }
         // 工作线程结束通知后台工作者
         private void m_worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)

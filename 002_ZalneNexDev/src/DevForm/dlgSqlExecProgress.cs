@@ -6,7 +6,6 @@ using DevExpress.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using ZalneNex;
-using ZalneNex.Burgeon;
 using ZalneNex.MelbeTor;
 
 namespace ZalneNex.Dev.DevForm

@@ -9,9 +9,6 @@ using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraEditors.Repository;
 using ZalneNex.Data;
-using ZalneNex.Log;
-using ZalneNex.Sql;
-using ZalneNex.Other;
 
 namespace ZalneNex.Dev.Utility
 {
