@@ -107,22 +107,44 @@ namespace ZalneNex.Tests
             }
         }
 
-        [Fact]
-        public void DlgBaseFrm_AutoSenKeyEnterMovesInTabOrder()
+        /// <summary>Runs f modal (Tab and Enter reach buttons and focus moves only in a real message loop; DoEvents skips
+        /// dialog keys), calls start once shown and check (no asserts there) half a second later, then closes it.</summary>
+        static void Modal(Form f, System.Action start, System.Action check)
         {
-            // Tab moves focus only in a real message loop (DoEvents skips dialog keys), so the form runs modal.
-            TextBox t1 = new TextBox { TabIndex = 0 }, t2 = new TextBox { TabIndex = 2, Top = 40 }, t3 = new TextBox { TabIndex = 1, Top = 80 };
-            dlgBaseFrm f = new dlgBaseFrm { AutoSenKey = true };
-            f.Controls.AddRange(new Control[] { t1, t2, t3 });
-            bool moved = false;
-            f.Shown += delegate { Activate(f); t1.Focus(); SendKeys.Send("{ENTER}"); };
+            f.Shown += delegate { Activate(f); start(); };
             using (Timer t = new Timer { Interval = 500 })
             {
-                t.Tick += delegate { moved = t3.Focused; f.Close(); };
+                t.Tick += delegate { t.Stop(); check(); f.Close(); };
                 t.Start();
                 f.ShowDialog();
             }
             f.Dispose();
+        }
+
+        [Fact]
+        public void ElmeRo_EnterPressesNextButton()
+        {
+            ElmeRo a = new ElmeRo();
+            Button ok = new Button { Top = 40 };
+            int clicks = 0;
+            ok.Click += delegate { clicks++; };
+            a.CtrlNext = ok;
+            Form f = new Form();
+            f.Controls.AddRange(new Control[] { a, ok });
+            bool focused = false;
+            Modal(f, () => { a.Focus(); SendKeys.Send("{ENTER}"); }, () => focused = ok.Focused);
+            Assert.True(focused);
+            Assert.Equal(1, clicks);
+        }
+
+        [Fact]
+        public void DlgBaseFrm_AutoSenKeyEnterMovesInTabOrder()
+        {
+            TextBox t1 = new TextBox { TabIndex = 0 }, t2 = new TextBox { TabIndex = 2, Top = 40 }, t3 = new TextBox { TabIndex = 1, Top = 80 };
+            dlgBaseFrm f = new dlgBaseFrm { AutoSenKey = true };
+            f.Controls.AddRange(new Control[] { t1, t2, t3 });
+            bool moved = false;
+            Modal(f, () => { t1.Focus(); SendKeys.Send("{ENTER}"); }, () => moved = t3.Focused);
             Assert.True(moved);
         }
 
@@ -249,10 +271,10 @@ namespace ZalneNex.Tests
         }
 
         [Fact]
-        public void DlCtrlClick7_SeventhClickCopiesText()
+        public void DlCtrlClick7_SeventhClickCopiesTextThroughClipboard()
         {
             Label lbl = new Label { Text = "click" };
-            string text = "click7 " + Guid.NewGuid();
+            string text = "点击7 " + Guid.NewGuid();
             using (Shown(new Form(), lbl))
             {
                 PublicFunc.CopyText("none");
@@ -286,13 +308,6 @@ namespace ZalneNex.Tests
                 Assert.Equal(new[] { Keys.A, Keys.B, Keys.Enter, Keys.B }, seen.ToArray());
                 Assert.Equal(new[] { Keys.A }, swallowed.ToArray());
             }
-        }
-
-        [Fact]
-        public void PublicFunc_ClipboardRoundTrip()
-        {
-            Assert.True(PublicFunc.CopyText("剪贴板 text"));
-            Assert.Equal("剪贴板 text", PublicFunc.PastText());
         }
     }
 }
