@@ -14,9 +14,8 @@ namespace DevExpress.XtraBars
 
     public class ItemClickEventArgs : EventArgs
     {
-        public ItemClickEventArgs(BarItem item, BarItemLink link) { Item = item; Link = link; }
+        public ItemClickEventArgs(BarItem item) { Item = item; }
         public BarItem Item { get; }
-        public BarItemLink Link { get; }
     }
     public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
 
@@ -29,8 +28,7 @@ namespace DevExpress.XtraBars
         public object Tag { get; set; }
         public event ItemClickEventHandler ItemClick;
 
-        public void PerformClick() { OnClick(null); }
-        internal virtual void OnClick(BarItemLink link) { if (ItemClick != null) ItemClick(this, new ItemClickEventArgs(this, link)); }
+        public virtual void PerformClick() { if (ItemClick != null) ItemClick(this, new ItemClickEventArgs(this)); }
     }
 
     /// <summary>A click turns Checked over before ItemClick is raised.</summary>
@@ -38,7 +36,7 @@ namespace DevExpress.XtraBars
     {
         public BarCheckItem(BarManager manager) : base(manager) { }
         public bool Checked { get; set; }
-        internal override void OnClick(BarItemLink link) { Checked = !Checked; base.OnClick(link); }
+        public override void PerformClick() { Checked = !Checked; base.PerformClick(); }
     }
 
     /// <summary>The place of an item in a container.</summary>
@@ -46,7 +44,6 @@ namespace DevExpress.XtraBars
     {
         internal BarItemLink(BarItem item) { Item = item; }
         public BarItem Item { get; }
-        public void PerformClick() { Item.OnClick(this); }
     }
 
     public class BarItemLinkCollection : IEnumerable<BarItemLink>

@@ -81,7 +81,7 @@ namespace DevExpress.Utils
         public ToolTipType ToolTipType { get; set; }
     }
 
-    /// <summary>A small borderless-ish form showing a caption under a title; it shows itself when made.</summary>
+    /// <summary>A small tool window showing a caption under a title; it shows itself when made.</summary>
     public class WaitDialogForm : Form
     {
         public WaitDialogForm(string caption, string title) : this(caption, title, new Size(260, 50), null) { }
@@ -105,9 +105,8 @@ namespace DevExpress.Utils.Drawing
 {
     public class DXPaintEventArgs : EventArgs
     {
-        public DXPaintEventArgs(PaintEventArgs e) { Graphics = e.Graphics; ClipRectangle = e.ClipRectangle; }
+        public DXPaintEventArgs(PaintEventArgs e) { Graphics = e.Graphics; }
         public Graphics Graphics { get; }
-        public Rectangle ClipRectangle { get; }
     }
 }
 
