@@ -172,7 +172,7 @@ partial class Session
     }
 
     // T-SQL tokens as SQLite text
-    static string Render(List<Tok> s, int from)
+    string Render(List<Tok> s, int from)
     {
         var sb = new StringBuilder();
         for (int i = from; i < s.Count; i++)
@@ -181,7 +181,8 @@ partial class Session
             string lw = t.S.ToLowerInvariant(), o = t.S;
             bool call = Op(s, i + 1, "(");
             if (t.K == 'w' && (lw == "master" || lw == "dbo") && Op(s, i + 1, ".")) { i++; if (Op(s, i + 1, ".")) i++; continue; }
-            if (t.K == 's') o = "'" + t.S.Replace("'", "''") + "'";
+            if (t.K == 'p' && lw == "@@spid") o = Spid.ToString();
+            else if (t.K == 's') o = "'" + t.S.Replace("'", "''") + "'";
             else if (t.K == 'q') o = "\"" + t.S.Replace("\"", "\"\"") + "\"";
             else if (t.K != 'w') { }
             else if (lw == "delete" && !(i + 1 < s.Count && Is(s[i + 1], "from"))) o = "delete from";
@@ -205,7 +206,7 @@ partial class Session
         if (s.Any(t => t.K == 'w' && t.S.ToLowerInvariant() is "sysprocesses" or "sysdatabases" or "sysobjects" or "object_id")) Refresh();
         var cmd = conn.CreateCommand();
         cmd.CommandText = sql;
-        foreach (var t in s.Where(t => t.K == 'p').Select(t => t.S).Distinct(StringComparer.OrdinalIgnoreCase))
+        foreach (var t in s.Where(t => t.K == 'p' && !t.S.Equals("@@spid", StringComparison.OrdinalIgnoreCase)).Select(t => t.S).Distinct(StringComparer.OrdinalIgnoreCase))
         {
             if (!prm.TryGetValue(t, out var v)) throw new SqlErr(137, $"Must declare the scalar variable \"{t}\".");
             cmd.Parameters.AddWithValue(t, v ?? DBNull.Value);
