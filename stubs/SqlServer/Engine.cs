@@ -181,6 +181,7 @@ partial class Session
             string lw = t.S.ToLowerInvariant(), o = t.S;
             bool call = Op(s, i + 1, "(");
             if (t.K == 'w' && (lw == "master" || lw == "dbo") && Op(s, i + 1, ".")) { i++; if (Op(s, i + 1, ".")) i++; continue; }
+            if (Op(s, i, "(") && i + 2 < s.Count && Is(s[i + 1], "max") && Op(s, i + 2, ")")) { i += 2; continue; } // nvarchar(max)
             if (t.K == 'p' && lw == "@@spid") o = Spid.ToString();
             else if (t.K == 's') o = "'" + t.S.Replace("'", "''") + "'";
             else if (t.K == 'q') o = "\"" + t.S.Replace("\"", "\"\"") + "\"";

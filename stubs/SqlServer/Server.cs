@@ -85,7 +85,7 @@ partial class Session
     long tranId;
     int pktSize = 4096;
 
-    public Session(TcpClient c) { client = c; }
+    public Session(TcpClient c) { client = c; c.NoDelay = true; }
 
     public void Close()
     {

@@ -49,8 +49,10 @@ class TdsWriter
         do
         {
             int n = Math.Min(size - 8, d.Length - pos);
-            s.Write(new byte[] { 4, (byte)(pos + n >= d.Length ? 1 : 0), (byte)((n + 8) >> 8), (byte)(n + 8), (byte)(spid >> 8), (byte)spid, (byte)id++, 0 }, 0, 8);
-            s.Write(d, pos, n); pos += n;
+            var p = new byte[n + 8];
+            new byte[] { 4, (byte)(pos + n >= d.Length ? 1 : 0), (byte)((n + 8) >> 8), (byte)(n + 8), (byte)(spid >> 8), (byte)spid, (byte)id++, 0 }.CopyTo(p, 0);
+            Array.Copy(d, pos, p, 8, n);
+            s.Write(p, 0, p.Length); pos += n;
         } while (pos < d.Length);
         s.Flush(); Ms.SetLength(0); LastDone = -1;
     }

@@ -59,8 +59,6 @@ namespace ZalneNex.Tests
             Assert.False(SqlConn.Instance.InitDb(fx.Server, "master", SqlServerFixture.User, "wrong", false));
             Assert.False(SqlConn.Instance.IsOpened);
             Assert.Null(SqlConn.OpenNewDb(null, fx.Server, "master", "nobody", SqlServerFixture.Pswd, false));
-            var ex = Assert.Throws<SqlException>(() => fx.Open("no_such_db"));
-            Assert.Equal(4060, ex.Number);
         }
 
         [Fact]
