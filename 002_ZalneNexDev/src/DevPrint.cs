@@ -103,6 +103,7 @@ namespace ZalneNex.Dev
             {
                 print.devMargins.Left = margin.Left;
                 print.devMargins.Right = margin.Right;
+                print.devMargins.Top = margin.Top;
                 print.devMargins.Bottom = margin.Bottom;
             }
             print.PrinterName = strPrinterName;
