@@ -110,6 +110,10 @@ partial class Session
         {
             w.Error(245, 16, "Conversion failed: " + e.Message);
         }
+        catch (Exception e) when (!(e is IOException))
+        {
+            w.Error(102, 15, "Incorrect syntax or statement the stand-in does not take: " + e.Message);
+        }
         if (isRpc)
         {
             // a USE inside sp_executesql lasts for that call only
@@ -179,7 +183,6 @@ partial class Session
         {
             var t = s[i];
             string lw = t.S.ToLowerInvariant(), o = t.S;
-            bool call = Op(s, i + 1, "(");
             if (t.K == 'w' && (lw == "master" || lw == "dbo") && Op(s, i + 1, ".")) { i++; if (Op(s, i + 1, ".")) i++; continue; }
             if (Op(s, i, "(") && i + 2 < s.Count && Is(s[i + 1], "max") && Op(s, i + 2, ")")) { i += 2; continue; } // nvarchar(max)
             if (t.K == 'p' && lw == "@@spid") o = Spid.ToString();
@@ -188,14 +191,11 @@ partial class Session
             else if (t.K != 'w') { }
             else if (lw == "delete" && !(i + 1 < s.Count && Is(s[i + 1], "from"))) o = "delete from";
             else if (lw == "truncate" && i + 1 < s.Count && Is(s[i + 1], "table")) { o = "delete from"; i++; }
-            else if (lw == "isnull" && call) o = "ifnull";
-            else if (lw == "len" && call) o = "length";
-            else if (lw == "getdate" && call) { o = "strftime('%Y-%m-%d %H:%M:%f','now','localtime')"; i += 2; }
             else if (lw == "identity")
             {
                 if (sb.ToString().EndsWith("int ", StringComparison.OrdinalIgnoreCase)) sb.Length -= 4;
                 o = "integer primary key autoincrement";
-                if (call) while (!Op(s, i, ")")) i++;
+                if (Op(s, i + 1, "(")) while (!Op(s, i, ")")) i++;
             }
             sb.Append(o).Append(' ');
         }

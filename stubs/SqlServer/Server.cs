@@ -123,6 +123,7 @@ partial class Session
             }
         }
         catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is SocketException) { }
+        catch (Exception e) { Console.Error.WriteLine($"session {Spid} ended: {e}"); }
         finally
         {
             lock (Server.Lock) if (Spid > 0 && Server.Sessions.TryGetValue(Spid, out var s) && s == this) Server.Sessions.Remove(Spid);

@@ -24,6 +24,7 @@ namespace ZalneNex.Tests
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "ZalneNex.sln"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
             string dll = Path.Combine(root, "stubs", "SqlServer", "bin", "Debug", "net8.0", "SqlServerStub.dll");
+            if (!File.Exists(dll)) throw new FileNotFoundException("Build ZalneNex.sln first: the SQL Server stand-in is missing.", dll);
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
             int port = ((IPEndPoint)l.LocalEndpoint).Port;
