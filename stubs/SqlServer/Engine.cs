@@ -308,7 +308,7 @@ from main.sqlite_master where type in ('table', 'view') and name not like 'sqlit
         {
             foreach (var s in Server.Sessions.Values)
             {
-                string v = string.Join(",", new object[] { s.Spid, Server.Find(s.Db)?.Id ?? 0, Lit("runnable", 30), Lit(s.Host, 128), Lit(s.App, 128), Lit(s.Pid, 10),
+                string v = string.Join(",", new object[] { s.Spid, Server.Find(s.Db)?.Id ?? 0, Lit(s == this ? "runnable" : "sleeping", 30), Lit(s.Host, 128), Lit(s.App, 128), Lit(s.Pid, 10),
                     Lit(s.Login, 128), Lit(s.Addr, 12), Lit("TCP/IP", 12), Lit(s.LoginTime.ToString("yyyy-MM-dd HH:mm:ss.fff"), 0) });
                 sql += $"insert into temp.sysprocesses values({v});";
             }

@@ -116,7 +116,9 @@ partial class Session
                     if ((h = ReadN(8)) == null) return;
                     type = h[0];
                     if (status < 0) status = h[1];
-                    ms.Write(ReadN((h[2] << 8 | h[3]) - 8));
+                    var body = ReadN((h[2] << 8 | h[3]) - 8);
+                    if (body == null) return;
+                    ms.Write(body);
                 } while ((h[1] & 1) == 0);
                 Handle(type, status, ms.ToArray());
                 w.Send(st, pktSize, Spid);
