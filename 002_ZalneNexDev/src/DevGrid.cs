@@ -49,7 +49,7 @@ namespace ZalneNex.Dev
             m_bShowWaitWhenRefresh = bShowWait;
 
             //----- 显示等待界面
-            if (m_bShowWaitWhenRefresh)
+            if (m_bShowWaitWhenRefresh && m_formParent != null)
             {
                 Control ctlParent = gridView.GridControl;
                 // Climb the parents to the owning form; if the grid is not on a form yet, no wait
@@ -59,9 +59,9 @@ namespace ZalneNex.Dev
                     ctlParent = ctlParent.Parent;
                 }
 
+                m_formParent = ctlParent as Form;
                 if (ctlParent is Form)
                 {
-                    m_formParent = ctlParent as Form;
                     DevFunc.WaitDialogShow(m_formParent);
                 }
             }
@@ -108,7 +108,7 @@ namespace ZalneNex.Dev
             gridView.FocusedRowHandle = nFocusedRowHandle;                      //  恢复视图当前焦点
 
             //----- 关闭等待界面
-            if (m_bShowWaitWhenRefresh)
+            if (m_bShowWaitWhenRefresh && m_formParent != null)
             {
                 DevFunc.WaitDialogClose(m_formParent);
             }

@@ -133,13 +133,13 @@ namespace ZalneNex.Dev {
 
         }
         /// <summary>
-        /// Returns -2 when the data is not an object array or the event did not come from this
+        /// Returns -2 when the data is not an object array or the row was not dragged from this
         /// grid, and -1 when the first element is not a row handle. Callers treat any negative
         /// value as "no drag from here".
         /// </summary>
         int GetDragObject(object sender, IDataObject data) {
             object[] objArray = data.GetData(typeof(object[])) as object[];
-            if (objArray == null || !sender.Equals(m_grid)) return -2;
+            if (objArray == null || !m_grid.Equals(objArray[1])) return -2;
             if (objArray[0] is int) return (int)objArray[0];
             return -1;
         }
