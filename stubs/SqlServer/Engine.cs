@@ -373,7 +373,8 @@ from main.sqlite_master where type in ('table', 'view') and name not like 'sqlit
         var files = Args(s, "filename", 2).Select(Server.MapPath).ToList();
         if (files.Count == 0) files.Add(Path.Combine(Server.Dir, name + ".mdf"));
         if (File.Exists(files[0])) throw new SqlErr(5170, $"Cannot create file '{files[0]}' because it already exists. Change the file path or the file name, and retry the operation.");
-        foreach (var f in files) { Directory.CreateDirectory(Path.GetDirectoryName(f)); File.Create(f).Dispose(); }
+        foreach (var f in files) NeedDir(f, 5133);
+        foreach (var f in files) File.Create(f).Dispose();
         Server.Register(name, files[0]);
     }
 
@@ -386,9 +387,16 @@ from main.sqlite_master where type in ('table', 'view') and name not like 'sqlit
         File.Delete(d.File);
     }
 
+    // like SQL Server, files go only into folders that exist
+    static void NeedDir(string f, int num)
+    {
+        if (Directory.Exists(Path.GetDirectoryName(f))) return;
+        throw new SqlErr(num, num == 3201 ? $"Cannot open backup device '{f}'. Operating system error 3(The system cannot find the path specified.)."
+            : $"Directory lookup for the file \"{f}\" failed with the operating system error 3(The system cannot find the path specified.).");
+    }
+
     static void Copy(string src, string dst)
     {
-        Directory.CreateDirectory(Path.GetDirectoryName(dst));
         File.Delete(dst);
         using var a = new SqliteConnection($"Data Source={src};Pooling=False");
         using var b = new SqliteConnection($"Data Source={dst};Pooling=False");
@@ -400,7 +408,9 @@ from main.sqlite_master where type in ('table', 'view') and name not like 'sqlit
     {
         var d = Need(Val(s[2]));
         if (inTran) throw new SqlErr(3021, "Cannot perform a backup or restore operation within a transaction.");
-        Copy(d.File, Server.MapPath(Args(s, "disk", 2).FirstOrDefault() ?? throw new SqlErr(102, "Incorrect syntax near 'database'.")));
+        string dst = Server.MapPath(Args(s, "disk", 2).FirstOrDefault() ?? throw new SqlErr(102, "Incorrect syntax near 'database'."));
+        NeedDir(dst, 3201);
+        Copy(d.File, dst);
     }
 
     void Restore(List<Tok> s)
@@ -413,7 +423,8 @@ from main.sqlite_master where type in ('table', 'view') and name not like 'sqlit
         if (d != null && InUse(d.Name)) throw new SqlErr(3101, "Exclusive access could not be obtained because the database is in use.");
         var moves = Args(s, "move", 3).Select(Server.MapPath).ToList();
         string data = moves.FirstOrDefault(f => !f.EndsWith(".ldf", StringComparison.OrdinalIgnoreCase)) ?? d?.File ?? Path.Combine(Server.Dir, name + ".mdf");
-        foreach (var f in moves.Where(f => f != data)) { Directory.CreateDirectory(Path.GetDirectoryName(f)); File.Create(f).Dispose(); }
+        foreach (var f in moves.Append(data)) NeedDir(f, 5133);
+        foreach (var f in moves.Where(f => f != data)) File.Create(f).Dispose();
         Copy(src, data);
         if (d != null && d.File != data) File.Delete(d.File);
         Server.Register(name, data);
