@@ -114,8 +114,13 @@ namespace ZalneNex.Tests
                 BackupRestore.Connection = conn;
                 string bak = Path.Combine(dir, "zn_br.bak");
                 Assert.True(BackupRestore.BackupDb(bak));
+                Assert.False(BackupRestore.BackupDb(Path.Combine(dir, "none", "x.bak")));
                 new SqlCommand("insert into t values(2)", conn).ExecuteNonQuery();
+                Assert.True(BackupRestore.RestoreDb(bak));
+                Assert.Equal("zn_br", conn.Database);
+                Assert.Equal(1, Count(conn));
 
+                new SqlCommand("insert into t values(2)", conn).ExecuteNonQuery();
                 Assert.True(BackupRestore.RestoreDb(bak, dir, "zn_br", fx.Server, SqlServerFixture.User, SqlServerFixture.Pswd));
                 Assert.True(Dead(conn));
             }
@@ -128,6 +133,7 @@ namespace ZalneNex.Tests
                 Assert.Equal("zn_br_b", conn.Database);
                 Assert.Equal(1, Count(conn));
                 Assert.False(BackupRestore.RestoreDb(dir + "/missing.bak", dir + "/c.mdf", dir + "/c.ldf", "zn_br_c", "zn_br"));
+                Assert.False(BackupRestore.RestoreDb(dir + "/missing.bak"));
 
                 var lines = BackupRestore.ExecDosCmdInServer("echo first; echo \"it's\"");
                 Assert.Equal(new[] { "first", "it's", "" }, lines);

@@ -47,7 +47,7 @@ namespace ZalneNex.Db
                 cmd.ExecuteNonQuery();
                 return true;
             }
-            catch (OleDbException ex)
+            catch (DbException ex)
             {
                 PublicFunc.ShowExceptionErr(ex, MethodInfo.GetCurrentMethod(), sql);
                 return false;
@@ -66,7 +66,6 @@ namespace ZalneNex.Db
         {
             DbDataReader dr = null;
             DbCommand cmd = Connection.CreateCommand();
-            DbTransaction trans = null;
             try
             {
                 ArrayList al = new ArrayList();
@@ -87,21 +86,17 @@ namespace ZalneNex.Db
                     cmd.ExecuteNonQuery();
                 }
 
-                trans = Connection.BeginTransaction();
-                cmd.Transaction = trans;
                 cmd.CommandText = string.Format("use master restore database {0} from disk='{1}'", QuoteName(dbName), QuoteText(strPath));
                 cmd.ExecuteNonQuery();
 
                 cmd.CommandText = string.Format("use {0}", QuoteName(dbName));
                 cmd.ExecuteNonQuery();
-                trans.Commit();
 
                 return true;
             }
-            catch (OleDbException ex)
+            catch (DbException ex)
             {
                 PublicFunc.ShowExceptionErr(ex, MethodInfo.GetCurrentMethod());
-                trans?.Rollback();
             }
             finally
             {
