@@ -98,6 +98,9 @@ namespace DevExpress.Utils
             Show();
             Refresh();
         }
+
+        /// <summary>Ends a modal run by its DialogResult: Mono's Form.Close hangs on a modal form that was shown once before.</summary>
+        public new void Close() { if (Modal) DialogResult = DialogResult.Cancel; else base.Close(); }
     }
 }
 
