@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using DevExpress.Utils;
@@ -66,6 +68,16 @@ namespace ZalneNexDev.Tests
             });
         }
 
+        /// <summary>Picks a day in the calendar of the open drop-down (Mono keeps tool strips in ToolStripManager.toolstrips).</summary>
+        static void PickInPopup(DateTime day)
+        {
+            List<WeakReference> strips = (List<WeakReference>)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            ToolStripDropDown drop = strips.Select(w => w.Target).OfType<ToolStripDropDown>().Last(d => d.Visible);
+            MonthCalendar cal = (MonthCalendar)((ToolStripControlHost)drop.Items[0]).Control;
+            typeof(MonthCalendar).GetMethod("OnDateSelected", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cal, new object[] { new DateRangeEventArgs(day, day) });
+            Assert.False(drop.Visible);
+        }
+
         [Fact]
         public void InitDateTime_FormatsByLanguageAndPopupPickKeepsTime()
         {
@@ -83,8 +95,8 @@ namespace ZalneNexDev.Tests
                 Assert.Equal("2013-01-03 14:05:06", de.Text);
                 Assert.Equal(new[] { "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm:ss" }, new[] { de.Properties.DisplayFormat.FormatString, de.Properties.Mask.EditMask });
                 // The first value after the popup is the calendar's pick: its date with the time from before.
-                de.ShowPopup();
-                de.EditValue = new DateTime(2013, 2, 10);
+                de.Controls.OfType<Button>().Single().PerformClick();
+                PickInPopup(new DateTime(2013, 2, 10));
                 Assert.Equal(new DateTime(2013, 2, 10, 14, 5, 6), de.EditValue);
                 de.EditValue = new DateTime(2013, 2, 11);
                 Assert.Equal(new DateTime(2013, 2, 11), de.EditValue);
