@@ -49,7 +49,7 @@ namespace ZalneNex.Dev
             m_bShowWaitWhenRefresh = bShowWait;
 
             //----- 显示等待界面
-            if (m_bShowWaitWhenRefresh && m_formParent != null)
+            if (m_bShowWaitWhenRefresh)
             {
                 Control ctlParent = gridView.GridControl;
                 // Climb the parents to the owning form; if the grid is not on a form yet, no wait
