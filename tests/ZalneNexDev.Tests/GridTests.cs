@@ -4,6 +4,7 @@ using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using DevExpress.Data;
 using DevExpress.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraGrid;
@@ -117,7 +118,7 @@ namespace ZalneNexDev.Tests
         }
 
         [Fact]
-        public void InitGridAndSelectGridRow_Rules()
+        public void InitGridAddColumnAndSelectGridRow_Rules()
         {
             TestGrid grid;
             GridView view;
@@ -126,6 +127,12 @@ namespace ZalneNexDev.Tests
                 DevFunc.InitGrid(view);
                 Assert.False(view.OptionsBehavior.Editable);
                 Assert.Equal(DevExpress.XtraGrid.Views.Base.ShowFilterPanelMode.Never, view.OptionsView.ShowFilterPanelMode);
+                // A given format or summary type replaces the money column's; None keeps it.
+                GridColumn qty = DevFunc.AddColumn(view, "数量", "Amount", 60, true, false, FormatType.Numeric, "0.0", SummaryItemType.None, "");
+                GridColumn total = DevFunc.AddColumn(view, "序号", "OrderNo", 60, false, false, FormatType.None, "", SummaryItemType.Sum, "合计{0}");
+                Assert.Equal("2.0", qty.DisplayFormat.GetDisplayText(2m));
+                Assert.Equal(string.Format("{0:c}", 190m), qty.SummaryText);
+                Assert.Equal("合计190", total.SummaryText);
 
                 // Every pair must match; the first row matching all is taken.
                 DevFunc.SelectGridRow(view, "Name", "Bob7", "Code", "c7");
