@@ -91,6 +91,8 @@ namespace ZalneNexDev.Tests
         /// </summary>
         static List<string> Drive(string path, Action export)
         {
+            // Mono's file dialog opens on the desktop folder and refuses to save while it is missing.
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
             List<string> seen = new List<string>();
             HashSet<Form> done = new HashSet<Form>();
             int ticks = 0;
