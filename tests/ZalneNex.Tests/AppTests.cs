@@ -29,6 +29,9 @@ namespace ZalneNex.Tests
             Assert.Equal(backup, App.GetAppBackupPath());
             Assert.Equal(startup + "\\DB\\", App.GetAppDBPath());
             Assert.True(Directory.Exists(Path.Combine(startup, "DB")));
+            // The entry program's version, with the revision padded to four digits.
+            Version ver = System.Reflection.Assembly.GetEntryAssembly().GetName().Version;
+            Assert.Equal(string.Format("{0}.{1}.{2}.{3:0000}", ver.Major, ver.Minor, ver.Build, ver.Revision), App.AssemblyVersion);
         }
 
         [Fact]
