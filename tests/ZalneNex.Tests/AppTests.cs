@@ -91,15 +91,17 @@ namespace ZalneNex.Tests
         public void ExecFileRunsRelativeToTheAppWithTheFirstArgument()
         {
             string script = "zn-exec.sh";
-            // Joined as the library joins it: xunit's domain base has no trailing separator.
+            // Joined as the library joins it.
             string full = AppDomain.CurrentDomain.BaseDirectory + script;
             string output = full + ".out";
             File.Delete(output);
             File.WriteAllText(full, "#!/bin/sh\necho \"$@\" > \"$0.out\"\n");
             Start("chmod", "+x " + full).WaitForExit();
+            PublicFunc.BeginRecordTime();
             Assert.True(PublicFunc.ExecFile(script, true, "first", "second"));
             for (int i = 0; i < 50 && !File.Exists(output); i++) Thread.Sleep(100);
             Thread.Sleep(100);
+            Assert.True(PublicFunc.EndRecordTime().TotalMilliseconds >= 100);
             Assert.Equal("first", File.ReadAllText(output).Trim());
             Assert.False(PublicFunc.ExecFile("/no/such/program", false));
             File.Delete(full);
