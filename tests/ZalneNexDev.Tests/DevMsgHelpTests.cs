@@ -25,24 +25,35 @@ namespace ZalneNexDev.Tests
             return f;
         }
 
-        /// <summary>Runs show while a timer clicks the button labelled answer on the message box it opens; gives the box's title.</summary>
-        public static string Answer(Action show, string answer = "OK")
+        /// <summary>Runs show while a timer hands the top form to tick every 100 ms (disposes it after 10 s).</summary>
+        public static T Drive<T>(Func<T> show, Action<Form> tick)
         {
-            string title = null;
+            int n = 0;
             using (System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 100 })
             {
                 t.Tick += delegate
                 {
-                    Form box = Application.OpenForms[Application.OpenForms.Count - 1];
-                    Button b = box.Controls.OfType<Button>().FirstOrDefault(x => x.Text.Replace("&", "") == answer);
-                    if (b == null) return;
-                    t.Stop();
-                    title = box.Text;
-                    b.PerformClick();
+                    Form f = Application.OpenForms.Cast<Form>().LastOrDefault();
+                    if (f == null) return;
+                    if (++n > 100) f.Dispose();
+                    else tick(f);
                 };
                 t.Start();
-                show();
+                return show();
             }
+        }
+
+        /// <summary>Runs show while a timer clicks the button labelled answer on the message box it opens; gives the box's title.</summary>
+        public static string Answer(Action show, string answer = "OK")
+        {
+            string title = null;
+            Drive(() => { show(); return 0; }, box =>
+            {
+                Button b = title != null ? null : box.Controls.OfType<Button>().FirstOrDefault(x => x.Text.Replace("&", "") == answer);
+                if (b == null) return;
+                title = box.Text;
+                b.PerformClick();
+            });
             return title;
         }
 

@@ -39,19 +39,12 @@ namespace ZalneNexDev.Tests
         static PrintingSystem Preview(Action show)
         {
             PrintingSystem ps = null;
-            using (Timer t = new Timer { Interval = 100 })
+            DevUi.Drive(() => { show(); return 0; }, f =>
             {
-                t.Tick += delegate
-                {
-                    Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Tag is PrintingSystem);
-                    if (f == null) return;
-                    t.Stop();
-                    ps = (PrintingSystem)f.Tag;
-                    f.Close();
-                };
-                t.Start();
-                show();
-            }
+                if (ps != null || !(f.Tag is PrintingSystem)) return;
+                ps = (PrintingSystem)f.Tag;
+                f.Close();
+            });
             return ps;
         }
 

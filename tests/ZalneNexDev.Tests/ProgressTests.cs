@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using Timer = System.Windows.Forms.Timer;
 using DevExpress.XtraEditors;
 using Xunit;
 using ZalneNex.Dev.DevForm;
@@ -17,24 +16,6 @@ namespace ZalneNexDev.Tests
     /// <summary>Progress dialogs under Xvfb.</summary>
     public class ProgressTests
     {
-        /// <summary>Runs show while a timer hands the top form to tick every 100 ms (disposes it after 10 s).</summary>
-        static T Drive<T>(Func<T> show, Action<Form> tick)
-        {
-            int n = 0;
-            using (Timer t = new Timer { Interval = 100 })
-            {
-                t.Tick += delegate
-                {
-                    Form f = Application.OpenForms.Cast<Form>().LastOrDefault();
-                    if (f == null) return;
-                    if (++n > 100) f.Dispose();
-                    else tick(f);
-                };
-                t.Start();
-                return show();
-            }
-        }
-
         /// <summary>Reports three steps of three, then completes; notes what the dialog's bar showed at the end.</summary>
         class StepWorker : SqlExecWorkerBase
         {
@@ -94,7 +75,7 @@ namespace ZalneNexDev.Tests
             ErrorWorker worker = new ErrorWorker();
             List<string> seen = new List<string>();
             int after = 0;
-            bool result = Drive(() => dlgSqlExecProgress.Show(worker, true), f =>
+            bool result = DevUi.Drive(() => dlgSqlExecProgress.Show(worker, true), f =>
             {
                 Control panel = f.Controls[0];
                 LabelControl[] labels = panel.Controls.OfType<LabelControl>().ToArray();
@@ -116,7 +97,7 @@ namespace ZalneNexDev.Tests
         /// <summary>Notes the count the config dialog offers, types text, presses OK or Cancel.</summary>
         static bool Config(string text, bool ok)
         {
-            return Drive(dlgSqlExecProgressConfig.Show, f =>
+            return DevUi.Drive(dlgSqlExecProgressConfig.Show, f =>
             {
                 TextEdit box = f.Controls.OfType<TextEdit>().Single();
                 boxText = box.Text;
@@ -171,7 +152,7 @@ namespace ZalneNexDev.Tests
                 List<string> shown = new List<string>();
                 dlg.labelControlMsg.TextChanged += (s, e) => shown.Add(dlg.labelControlMsg.Text);
                 dlg.eProgressFunc += () => { dlg.ReportProgress("第1步"); Thread.Sleep(200); return true; };
-                DialogResult r = Drive(dlg.ShowDialog, f => { if (dlg.simpleButton执行.Enabled) dlg.simpleButton执行.PerformClick(); });
+                DialogResult r = DevUi.Drive(dlg.ShowDialog, f => { if (dlg.simpleButton执行.Enabled) dlg.simpleButton执行.PerformClick(); });
                 Assert.Equal(DialogResult.OK, r);
                 Assert.Equal(new[] { dlg.m_strMsgInit, "第1步", dlg.m_strMsgSucceed }, shown);
                 Assert.Equal("完成(&Y)", dlg.simpleButton执行.Text);
@@ -187,7 +168,7 @@ namespace ZalneNexDev.Tests
                 bool openWhileRunning = false;
                 int step = 0;
                 dlg.eProgressFunc += () => !go.WaitOne(5000);
-                DialogResult r = Drive(dlg.ShowDialog, f =>
+                DialogResult r = DevUi.Drive(dlg.ShowDialog, f =>
                 {
                     switch (step++)
                     {
