@@ -34,6 +34,8 @@ namespace ZalneNex.Tests
             Assert.Equal("AB1 !~", DbcToSbc.ToSBC("ＡＢ１　！～"));
             Assert.Equal("ＡＢ１　！～", DbcToSbc.ToDBC("AB1 !~"));
             Assert.Equal("中", DbcToSbc.ToDBC("中"));
+            // Control characters are no printable characters: CR, LF and TAB stay.
+            Assert.Equal("第１行\r\n第２行\tＸ", DbcToSbc.ToDBC("第1行\r\n第2行\tX"));
         }
 
         [Fact]
@@ -42,6 +44,9 @@ namespace ZalneNex.Tests
             // MD5 of the GB2312 bytes D6 D0 CE C4.
             Assert.Equal("bcce109775e8e1972e9f5fcda3e12895", MD5Hashing.HashString("中文"));
             Assert.NotEqual(MD5Hashing.HashString("中文"), MD5Hashing.HashString("utf-8", "中文"));
+            // Two hex digits a byte: the 0x00 and 0x0? bytes keep their zeros.
+            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", MD5Hashing.HashString("utf-8", "abc"));
+            Assert.Equal("d41d8cd98f00b204e9800998ecf8427e", MD5Hashing.HashString(""));
         }
 
         [Serializable]

@@ -46,9 +46,7 @@ namespace ZalneNex.Utility
                     c[i] = (char)12288;
                     continue;
                 }
-                // Also shifts control characters below 32, e.g. tab 9 becomes 65257, which is not
-                // a full-width form.
-                if (c[i] < 127)
+                if (c[i] > 32 && c[i] < 127)
                     c[i] = (char)(c[i] + 65248);
             }
             return new string(c);

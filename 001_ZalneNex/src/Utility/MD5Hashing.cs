@@ -45,9 +45,7 @@ namespace ZalneNex.Utility
             StringBuilder sb = new StringBuilder();
             for (int counter = 0; counter < stringBytes.Length; counter++)
             {
-                // "x" drops leading zeros (0x0A gives "a"), so the output can be under 32
-                // characters, and other MD5 hex strings will not match it.
-                sb.Append(stringBytes[counter].ToString("x"));
+                sb.Append(stringBytes[counter].ToString("x2"));
             }
             return sb.ToString();
         }
