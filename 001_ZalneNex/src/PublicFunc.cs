@@ -106,10 +106,9 @@ namespace ZalneNex
                 System.Diagnostics.Process ps = new System.Diagnostics.Process();
 
                 ps.StartInfo.FileName = strFile;
-                // Only the first extra argument is passed on, and the rest are ignored.
                 if (strArgs.Length > 0)
                 {
-                    ps.StartInfo.Arguments = strArgs[0];
+                    ps.StartInfo.Arguments = string.Join(" ", strArgs);
                 }
                 ps.Start();
                 return true;

@@ -88,7 +88,7 @@ namespace ZalneNex.Tests
         }
 
         [Fact]
-        public void ExecFileRunsRelativeToTheAppWithTheFirstArgument()
+        public void ExecFileRunsRelativeToTheAppWithAllArguments()
         {
             string script = "zn-exec.sh";
             // Joined as the library joins it.
@@ -102,7 +102,7 @@ namespace ZalneNex.Tests
             for (int i = 0; i < 50 && !File.Exists(output); i++) Thread.Sleep(100);
             Thread.Sleep(100);
             Assert.True(PublicFunc.EndRecordTime().TotalMilliseconds >= 100);
-            Assert.Equal("first", File.ReadAllText(output).Trim());
+            Assert.Equal("first second", File.ReadAllText(output).Trim());
             Assert.False(PublicFunc.ExecFile("/no/such/program", false));
             File.Delete(full);
             File.Delete(output);
