@@ -29,6 +29,15 @@ namespace ZalneNex.Tests
             Assert.Equal(new DateTime(2024, 2, 10), THQDate.GetLunisolarDate(2024, 1, 1));
             // 2023 has a leap second month, so its third month is the calendar's fourth.
             Assert.Equal(new DateTime(2023, 4, 20), THQDate.GetLunisolarDate(2023, 3, 1));
+            Assert.Equal(new DateTime(2001, 6, 21), THQDate.GetLunisolarDate(2001, 5, 1));
+            // Every leap month of the table's years is the one the calendar has.
+            var cal = new System.Globalization.ChineseLunisolarCalendar();
+            for (int y = 1982; y <= 2042; y++)
+            {
+                int leap = cal.GetLeapMonth(y);
+                for (int m = 1; m <= 12; m++)
+                    Assert.Equal(cal.ToDateTime(y, leap > 0 && m >= leap ? m + 1 : m, 1, 0, 0, 0, 0), THQDate.GetLunisolarDate(y, m, 1));
+            }
             Assert.Equal(DateTime.MinValue, THQDate.GetLunisolarDate(2024, 13, 1));
             Assert.False(THQDate.ValidateDate(2024, 1, 31, true));
             Assert.True(THQDate.ValidateDate(2024, 2, 29));

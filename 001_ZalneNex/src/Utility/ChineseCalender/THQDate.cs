@@ -1034,6 +1034,7 @@ namespace ZalneNex.Utility.ChineseCalender
 					m_dictRunMonth.Add(1993,3);
 					m_dictRunMonth.Add(1995,8);
 					m_dictRunMonth.Add(1998,5);
+					m_dictRunMonth.Add(2001,4);
 					m_dictRunMonth.Add(2004,2);
 					m_dictRunMonth.Add(2006,7);
 					m_dictRunMonth.Add(2009,5);
@@ -1045,7 +1046,7 @@ namespace ZalneNex.Utility.ChineseCalender
 					m_dictRunMonth.Add(2025,6);
 					m_dictRunMonth.Add(2028,5);
 					m_dictRunMonth.Add(2031,3);
-					m_dictRunMonth.Add(2033,7);
+					m_dictRunMonth.Add(2033,11);
 					m_dictRunMonth.Add(2036,6);
 					m_dictRunMonth.Add(2039,5);
 					m_dictRunMonth.Add(2042,2);
