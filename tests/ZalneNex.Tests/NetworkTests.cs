@@ -91,20 +91,19 @@ namespace ZalneNex.Tests
         }
 
         [Fact]
-        public void WebTimerRequestsTheUrlOnce()
+        public void WebTimerRequestsTheUrlOncePerInterval()
         {
+            var pelmeDex = new PelmeDex();
             using (var web = new LocalWeb())
             {
-                PelmeDex.InitWebTimer(50, web.Url + "page");
-                string request = null;
-                for (int i = 0; i < 200 && request == null; i++)
-                {
-                    Application.DoEvents();
-                    web.Requests.TryTake(out request, 25);
-                }
-                Assert.Equal("GET /page ", request);
-                for (int i = 0; i < 20; i++) { Application.DoEvents(); Thread.Sleep(10); }
-                Assert.False(web.Requests.TryTake(out request, 300));
+                pelmeDex.InitTimer(100, web.Url + "page");
+                var watch = System.Diagnostics.Stopwatch.StartNew();
+                while (web.Requests.Count < 3 && watch.ElapsedMilliseconds < 5000) { Application.DoEvents(); Thread.Sleep(10); }
+                // The timer has no stop of its own: this test's ends with it.
+                ((IDisposable)typeof(PelmeDex).GetField("m_timerWeb", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(pelmeDex)).Dispose();
+                Assert.Equal(new[] { "GET /page ", "GET /page ", "GET /page " }, web.Requests.Take(3).ToArray());
+                // One request a tick: three ticks took at least two intervals.
+                Assert.True(watch.ElapsedMilliseconds >= 200);
             }
         }
 

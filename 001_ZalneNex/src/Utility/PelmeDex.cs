@@ -64,9 +64,7 @@ namespace ZalneNex.Utility
         /// <param name="e"></param>
         private void timerWeb_Tick(object sender, EventArgs e)
         {
-            // Stopping first means each tick starts at most one request thread, and nothing here
-            // restarts the timer, so the URL is requested only once per InitTimer call.
-            m_timerWeb.Stop();
+            // Each tick starts one request thread, so the URL is requested once per interval.
             // The request can block for a long time, so it runs off the UI thread; as a background
             // thread it does not keep the process alive on exit.
             System.Threading.Thread tRequest = new System.Threading.Thread(RequestUrl);
