@@ -22,7 +22,7 @@ namespace ZalneNex.Tests
         static void Pump() { for (int i = 0; i < 10; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(5); } }
 
         /// <summary>Xvfb runs no window manager, so the form gets the X input focus here as a WM would give it.</summary>
-        static void Activate(Form f)
+        internal static void Activate(Form f)
         {
             MethodInfo m = X11.GetMethod("XSetInputFocus", Internal);
             m.Invoke(null, new object[] { X11.GetField("DisplayHandle", Internal).GetValue(null), f.Handle, Enum.ToObject(m.GetParameters()[2].ParameterType, 1), IntPtr.Zero });
@@ -47,7 +47,7 @@ namespace ZalneNex.Tests
             Pump();
         }
 
-        static void Press(string keys) { SendKeys.SendWait(keys); Pump(); }
+        internal static void Press(string keys) { SendKeys.SendWait(keys); Pump(); }
 
         /// <summary>Runs show while a timer answers the message box it opens with Enter.</summary>
         static T Answer<T>(System.Func<T> show)
@@ -307,6 +307,30 @@ namespace ZalneNex.Tests
                 Press("ab{ENTER}ab");
                 Assert.Equal(new[] { Keys.A, Keys.B, Keys.Enter, Keys.B }, seen.ToArray());
                 Assert.Equal(new[] { Keys.A }, swallowed.ToArray());
+            }
+        }
+
+        [Fact]
+        public void ScannerSuffix_SecondEnterOfTheScannerIsSwallowed()
+        {
+            IniEx.IniWriteValue("scanner-suffix", "use", "1");
+            IniEx.IniWriteValue("scanner-suffix", "interval", "300");
+            IniEx.IniWriteValue("scanner-suffix", "suffix", "0d");
+            TextBox tb = new TextBox();
+            List<Keys> seen = new List<Keys>(), swallowed = new List<Keys>();
+            tb.KeyDown += (s, e) => seen.Add(e.KeyCode);
+            using (Form f = Shown(new Form(), tb))
+            {
+                Assert.NotNull(new DlScannerSuffixHandler().Init(f, tb));
+                DlScannerSuffixHandlerEx ex = new DlScannerSuffixHandlerEx();
+                f.KeyDown += (s, e) => { if (ex.DoClearSuffix(tb, e)) swallowed.Add(e.KeyCode); };
+                tb.Focus();
+                System.Threading.Thread.Sleep(400);
+                Press("4711{ENTER}{ENTER}");
+                System.Threading.Thread.Sleep(650);
+                Press("{ENTER}");
+                Assert.Equal(new[] { Keys.D4, Keys.D7, Keys.D1, Keys.D1, Keys.Enter, Keys.Enter }, seen.ToArray());
+                Assert.Equal(new[] { Keys.Enter }, swallowed.ToArray());
             }
         }
     }

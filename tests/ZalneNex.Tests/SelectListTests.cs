@@ -28,7 +28,9 @@ namespace ZalneNex.Tests
                 dlg.Shown += delegate
                 {
                     var query = (ElmeRo)dlg.Controls.Find("textBoxQuery", true)[0];
-                    query.Text = "zh";
+                    // Typed right after the dialog opens, the text goes to the query box.
+                    FormsTests.Activate(dlg);
+                    FormsTests.Press("zh");
                     shown = dt.DefaultView.Count;
                     query.Text = "50%";
                     literal = dt.DefaultView.Count;

@@ -90,7 +90,7 @@ namespace ZalneNex.MelbeTor
             this.textBoxQuery.Location = new System.Drawing.Point(105, 20);
             this.textBoxQuery.Name = "textBoxQuery";
             this.textBoxQuery.Size = new System.Drawing.Size(139, 21);
-            this.textBoxQuery.TabIndex = 1;
+            this.textBoxQuery.TabIndex = 0;
             this.textBoxQuery.DoubleClick += new System.EventHandler(this.textBoxQuery_DoubleClick);
             this.textBoxQuery.TextChanged += new System.EventHandler(this.textBoxQuery_TextChanged);
             // 
@@ -105,7 +105,7 @@ namespace ZalneNex.MelbeTor
             this.buttonSel.Location = new System.Drawing.Point(283, 19);
             this.buttonSel.Name = "buttonSel";
             this.buttonSel.Size = new System.Drawing.Size(75, 23);
-            this.buttonSel.TabIndex = 0;
+            this.buttonSel.TabIndex = 1;
             this.buttonSel.Text = "选择(&S)";
             this.buttonSel.UseVisualStyleBackColor = true;
             this.buttonSel.Click += new System.EventHandler(this.buttonSel_Click);

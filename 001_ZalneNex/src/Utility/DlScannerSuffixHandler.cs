@@ -72,6 +72,8 @@ namespace ZalneNex.Utility {
 				File.AppendAllText(CONFIG_SEC + ".log", System.Convert.ToString((int)(e.KeyCode), 16) + "  " + e.KeyCode.ToString() + "\r\n");
 			}
 
+			// The time is measured from the previous Enter, before this Enter updates it.
+			TimeSpan span = DateTime.Now.Subtract(m_dtLastEnter);
 			if (e.KeyCode == Keys.Enter) {
 				m_dtLastEnter = DateTime.Now;
 			}
@@ -82,7 +84,6 @@ namespace ZalneNex.Utility {
 				//只有在输入框有焦点的情况下才生效
 				if (m_listSuffix.Contains((int)e.KeyCode)) {
 					//如果在控制范围之内
-					TimeSpan span = DateTime.Now.Subtract(m_dtLastEnter);
 					// A listed key is swallowed only within the interval after Enter, default 100
 					// ms; the same key typed later by hand passes through.
 					if (span.TotalMilliseconds < m_interval) {

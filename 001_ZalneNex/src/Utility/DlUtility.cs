@@ -85,7 +85,8 @@ namespace ZalneNex.Utility
            if (m_bLog)
                File.AppendAllText(CONFIG_SEC+".log",Convert.ToString((int)e.KeyCode, 16) + "  " + e.KeyCode.ToString() + "\r\n");
            // Every Return restarts the window. A listed suffix key counts as scanner noise only if
-           // it arrives within m_interval ms of the last Return.
+           // it arrives within m_interval ms of the previous Return, measured before this one.
+           var span = DateTime.Now.Subtract(m_dtLastEnter);
            if (e.KeyCode == Keys.Return)
                m_dtLastEnter = DateTime.Now;
            Console.WriteLine("edit focusd: " +edit.ContainsFocus+ "  " + Convert.ToString((int)e.KeyCode, 16) + "  " + e.KeyCode.ToString());
@@ -96,7 +97,6 @@ namespace ZalneNex.Utility
            {
                // For example, with interval=100, a 0x5F key 40 ms after Return is swallowed, while
                // the same key 150 ms later is passed on.
-               var span = DateTime.Now.Subtract(m_dtLastEnter);
                if (span.TotalMilliseconds < m_interval)
                {
                    e.Handled = true;
