@@ -1,9 +1,12 @@
-/* Stand-in for user32.dll (RegisterHotKey, UnregisterHotKey, OpenClipboard, CloseClipboard, SetClipboardData, GetClipboardData, GetLastInputInfo) on Linux. */
+/* Stand-in for user32.dll (RegisterHotKey, UnregisterHotKey, OpenClipboard, CloseClipboard, SetClipboardData, GetClipboardData, GetLastInputInfo) on Linux; clipboard text reaches X through xsel. */
 #include <dlfcn.h>
+#include <iconv.h>
 #include <pthread.h>
 #include <stdint.h>
 #include <stdlib.h>
+#include <sys/wait.h>
 #include <time.h>
+#include <unistd.h>
 
 typedef struct { void *wnd; int id; unsigned mods, vk; } HotKey;
 static HotKey keys[256];
@@ -63,10 +66,54 @@ int CloseClipboard(void)
     return ok;
 }
 
-/* The clipboard owns the memory handle it is given (Marshal.AllocHGlobal is malloc under Mono). */
+#define CF_UNICODETEXT 13
+
+/* Puts UTF-16 text on the X CLIPBOARD selection through xsel (Debian's xsel), which keeps serving it
+   until another program takes the selection. Fails without xsel or a display. */
+static int x_clipboard_set(const uint16_t *text)
+{
+    size_t n = 0, inlen, outlen;
+    char *in, *out, *buf;
+    int fd[2], status, fdn;
+    iconv_t cd;
+    pid_t pid;
+
+    while (text[n])
+        n++;
+    inlen = n * 2, outlen = n * 3 + 1;
+    in = (char *)text, out = buf = malloc(outlen);
+    cd = iconv_open("UTF-8", "UTF-16LE");
+    if (!buf || cd == (iconv_t)-1 || iconv(cd, &in, &inlen, &out, &outlen) == (size_t)-1 || pipe(fd)) {
+        if (cd != (iconv_t)-1)
+            iconv_close(cd);
+        free(buf);
+        return 0;
+    }
+    iconv_close(cd);
+    pid = fork();
+    if (pid == 0) {
+        /* Only the pipe goes to xsel, which outlives the caller's other descriptors. */
+        dup2(fd[0], 0);
+        for (fdn = 3; fdn < 1024; fdn++)
+            close(fdn);
+        execlp("xsel", "xsel", "--clipboard", "--input", (char *)NULL);
+        _exit(127);
+    }
+    close(fd[0]);
+    if (pid > 0 && write(fd[1], buf, out - buf) != out - buf)
+        pid = -1;
+    close(fd[1]);
+    free(buf);
+    return pid > 0 && waitpid(pid, &status, 0) == pid && WIFEXITED(status) && WEXITSTATUS(status) == 0;
+}
+
+/* The clipboard owns the memory handle it is given (Marshal.AllocHGlobal is malloc under Mono).
+   CF_UNICODETEXT text also goes on the X clipboard, where other programs paste it. */
 void *SetClipboardData(unsigned format, void *data)
 {
     if (!clip_open || format >= 32)
+        return NULL;
+    if (format == CF_UNICODETEXT && data && !x_clipboard_set(data))
         return NULL;
     pthread_mutex_lock(&lock);
     if (clip[format] != data)

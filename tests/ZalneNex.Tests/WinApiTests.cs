@@ -40,6 +40,10 @@ namespace ZalneNex.Tests
         {
             Assert.True(DlClipboard.CopyTextToClipboard("first"));
             Assert.True(DlClipboard.CopyTextToClipboard("剪贴板 text"));
+            // On the X clipboard too, where another program pastes it.
+            var paste = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xsel", "--clipboard --output") { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = System.Text.Encoding.UTF8 });
+            Assert.Equal("剪贴板 text", paste.StandardOutput.ReadToEnd());
+            paste.WaitForExit();
             Assert.True(OpenClipboard(IntPtr.Zero));
             try
             {
