@@ -288,12 +288,13 @@ namespace ZalneNex.Tests
             }
         }
 
-        [Fact]
-        public void ScannerSuffix_KeyRightAfterEnterIsSwallowed()
+        /// <summary>Both suffix handlers on one form under the given [scanner-suffix] settings: the keys the
+        /// text box saw, then those DoClearSuffix swallowed.</summary>
+        static Keys[][] ScannerSuffix(int interval, string suffix, System.Action press)
         {
             IniEx.IniWriteValue("scanner-suffix", "use", "1");
-            IniEx.IniWriteValue("scanner-suffix", "interval", "500");
-            IniEx.IniWriteValue("scanner-suffix", "suffix", "41,,5f");   // Keys.A and Keys.Sleep
+            IniEx.IniWriteValue("scanner-suffix", "interval", interval.ToString());
+            IniEx.IniWriteValue("scanner-suffix", "suffix", suffix);
             TextBox tb = new TextBox();
             List<Keys> seen = new List<Keys>(), swallowed = new List<Keys>();
             tb.KeyDown += (s, e) => seen.Add(e.KeyCode);
@@ -303,35 +304,31 @@ namespace ZalneNex.Tests
                 DlScannerSuffixHandlerEx ex = new DlScannerSuffixHandlerEx();
                 f.KeyDown += (s, e) => { if (ex.DoClearSuffix(tb, e)) swallowed.Add(e.KeyCode); };
                 tb.Focus();
-                System.Threading.Thread.Sleep(600);
-                Press("ab{ENTER}ab");
-                Assert.Equal(new[] { Keys.A, Keys.B, Keys.Enter, Keys.B }, seen.ToArray());
-                Assert.Equal(new[] { Keys.A }, swallowed.ToArray());
+                System.Threading.Thread.Sleep(interval + 100);
+                press();
             }
+            return new[] { seen.ToArray(), swallowed.ToArray() };
+        }
+
+        [Fact]
+        public void ScannerSuffix_KeyRightAfterEnterIsSwallowed()
+        {
+            Keys[][] keys = ScannerSuffix(500, "41,,5f", () => Press("ab{ENTER}ab"));   // Keys.A and Keys.Sleep
+            Assert.Equal(new[] { Keys.A, Keys.B, Keys.Enter, Keys.B }, keys[0]);
+            Assert.Equal(new[] { Keys.A }, keys[1]);
         }
 
         [Fact]
         public void ScannerSuffix_SecondEnterOfTheScannerIsSwallowed()
         {
-            IniEx.IniWriteValue("scanner-suffix", "use", "1");
-            IniEx.IniWriteValue("scanner-suffix", "interval", "300");
-            IniEx.IniWriteValue("scanner-suffix", "suffix", "0d");
-            TextBox tb = new TextBox();
-            List<Keys> seen = new List<Keys>(), swallowed = new List<Keys>();
-            tb.KeyDown += (s, e) => seen.Add(e.KeyCode);
-            using (Form f = Shown(new Form(), tb))
+            Keys[][] keys = ScannerSuffix(300, "0d", () =>
             {
-                Assert.NotNull(new DlScannerSuffixHandler().Init(f, tb));
-                DlScannerSuffixHandlerEx ex = new DlScannerSuffixHandlerEx();
-                f.KeyDown += (s, e) => { if (ex.DoClearSuffix(tb, e)) swallowed.Add(e.KeyCode); };
-                tb.Focus();
-                System.Threading.Thread.Sleep(400);
                 Press("4711{ENTER}{ENTER}");
                 System.Threading.Thread.Sleep(650);
                 Press("{ENTER}");
-                Assert.Equal(new[] { Keys.D4, Keys.D7, Keys.D1, Keys.D1, Keys.Enter, Keys.Enter }, seen.ToArray());
-                Assert.Equal(new[] { Keys.Enter }, swallowed.ToArray());
-            }
+            });
+            Assert.Equal(new[] { Keys.D4, Keys.D7, Keys.D1, Keys.D1, Keys.Enter, Keys.Enter }, keys[0]);
+            Assert.Equal(new[] { Keys.Enter }, keys[1]);
         }
     }
 }
