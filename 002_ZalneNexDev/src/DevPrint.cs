@@ -53,7 +53,7 @@ namespace ZalneNex.Dev
             this.PageHeaderFooterSettings();
             PrintingSystem printingSystem = new PrintingSystem();
             PrintableComponentLink link = new PrintableComponentLink();
-            // Paper kind, name and orientation below come from this printer's page settings.
+            // The paper name below comes from this printer's page settings.
             printingSystem.PageSettings.PrinterName = this.m_strPrinterName;
             link.Component = printComponent;
             // When DevMargins is set to null, the link keeps its own default margins.
@@ -63,9 +63,9 @@ namespace ZalneNex.Dev
             }
             link.PageHeaderFooter = new DevExpress.XtraPrinting.PageHeaderFooter(this.PHA, this.PFA);
             link.EnablePageDialog = this.enableEditPage;
-            link.PaperKind = printingSystem.PageSettings.PaperKind;
+            link.PaperKind = this.devPaperKind;
             link.PaperName = printingSystem.PageSettings.PaperName;
-            link.Landscape = printingSystem.PageSettings.Landscape;
+            link.Landscape = this.m_bLandScape;
             // A custom paper kind carries no size of its own, so the printer's page bounds are
             // copied in.
             if (printingSystem.PageSettings.PaperKind == PaperKind.Custom)
@@ -174,7 +174,7 @@ namespace ZalneNex.Dev
         }
 
         /// <summary>
-        /// Page size and orientation come from the PrinterName property, while output goes to
+        /// The paper name comes from the PrinterName property, while output goes to
         /// strPrinterName. The two can differ.
         /// </summary>
         public void Print(IPrintable printComponent, string strPrinterName)

@@ -2,7 +2,10 @@ using System;
 using System.Data;
 using System.Diagnostics;
 using System.Drawing.Printing;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Localization;
@@ -48,14 +51,28 @@ namespace ZalneNexDev.Tests
             return ps;
         }
 
-        static int Jobs()
+        static string Run(string file, string args)
         {
-            using (Process p = Process.Start(new ProcessStartInfo("lpstat", "-W all -o PDF") { RedirectStandardOutput = true, UseShellExecute = false }))
+            using (Process p = Process.Start(new ProcessStartInfo(file, args) { RedirectStandardOutput = true, UseShellExecute = false }))
             {
                 string s = p.StandardOutput.ReadToEnd();
                 p.WaitForExit();
-                return s.Split('\n').Count(l => l.StartsWith("PDF-"));
+                return s;
             }
+        }
+
+        static int[] Jobs(string which = "all")
+        {
+            return Run("lpstat", "-W " + which + " -o PDF").Split('\n').Where(l => l.StartsWith("PDF-")).Select(l => int.Parse(l.Substring(4).Split(' ')[0])).ToArray();
+        }
+
+        /// <summary>pdfinfo and pdftotext (words one space apart) of the file CUPS-PDF makes in ~/PDF of the newest job.</summary>
+        static string Printed()
+        {
+            int job = Jobs().Max();
+            for (int i = 0; i < 100 && !Jobs("completed").Contains(job); i++) Thread.Sleep(100);
+            string pdf = Directory.GetFiles(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF"), "*job_" + job + ".pdf").Single();
+            return Regex.Replace(Run("pdfinfo", pdf) + Run("pdftotext", "-layout " + pdf + " -"), @"\s+", " ");
         }
 
         [Fact]
@@ -70,9 +87,9 @@ namespace ZalneNexDev.Tests
             Assert.Equal(new[] { "ID", "ParentID", "Name" }, p.Columns);
             Assert.Equal(new object[] { 3, 1, "n3" }, p.Rows[2]);
 
-            int before = Jobs();
+            int before = Jobs().Length;
             DevPrint.Print(Grid(3), "销售单", "第一联", false);
-            Assert.Equal(before + 1, Jobs());
+            Assert.Equal(before + 1, Jobs().Length);
         }
 
         [Fact]
@@ -84,6 +101,9 @@ namespace ZalneNexDev.Tests
             Assert.Equal("部门", ps.Pages[0].Header[1]);
             Assert.Equal("制表人：张三", ps.Pages[0].Footer[2]);
             Assert.Equal(new[] { "n1", "n2", "n3" }, ps.Pages[0].Rows.Select(r => r[2]));
+            // A4 landscape on paper.
+            DevFunc.DevTreePrint(tree, "部门", false);
+            Assert.Contains("Page size: 841 x 595 pts (A4)", Printed());
         }
 
         [Fact]
