@@ -141,34 +141,41 @@ namespace DevExpress.XtraPrinting
                     headers, rows.Skip(i * perPage).Take(perPage).ToList()));
         }
 
-        void Render(Graphics g, Rectangle mb, Page p)
+        /// <summary>
+        /// Mono's printer graphics place texts in points whatever the page unit, and drop a text clipped to its
+        /// rectangle: texts go unclipped into their rectangles times pt (0.72 points per 1/100 inch on paper, 1 on screen).
+        /// </summary>
+        void Render(Graphics g, Rectangle mb, Page p, float pt)
         {
             PageArea h = PageHeaderFooter.Header, f = PageHeaderFooter.Footer;
-            DrawArea(g, h, p.Header, new Rectangle(mb.X, mb.Y, mb.Width, h.Height));
-            DrawArea(g, f, p.Footer, new Rectangle(mb.X, mb.Bottom - f.Height, mb.Width, f.Height));
+            DrawArea(g, h, p.Header, new Rectangle(mb.X, mb.Y, mb.Width, h.Height), pt);
+            DrawArea(g, f, p.Footer, new Rectangle(mb.X, mb.Bottom - f.Height, mb.Width, f.Height), pt);
             int y = mb.Y + h.Height, w = mb.Width / Math.Max(1, p.Columns.Count);
             using (Font bold = new Font(Control.DefaultFont, FontStyle.Bold))
-                DrawRow(g, p.Columns.ToArray(), bold, mb.X, y, w);
-            foreach (object[] r in p.Rows) DrawRow(g, r, Control.DefaultFont, mb.X, y += LineHeight, w);
+                DrawRow(g, p.Columns.ToArray(), bold, mb.X, y, w, pt);
+            foreach (object[] r in p.Rows) DrawRow(g, r, Control.DefaultFont, mb.X, y += LineHeight, w, pt);
         }
 
-        static void DrawArea(Graphics g, PageArea a, string[] texts, Rectangle r)
+        static readonly StringFormat NoClip = new StringFormat(StringFormatFlags.NoClip);
+        static RectangleF Scale(Rectangle r, float pt) { return new RectangleF(r.X * pt, r.Y * pt, r.Width * pt, r.Height * pt); }
+
+        static void DrawArea(Graphics g, PageArea a, string[] texts, Rectangle r, float pt)
         {
-            using (StringFormat sf = new StringFormat { LineAlignment = a.LineAlignment == BrickAlignment.Center ? StringAlignment.Center : StringAlignment.Near })
+            using (StringFormat sf = new StringFormat(StringFormatFlags.NoClip) { LineAlignment = a.LineAlignment == BrickAlignment.Center ? StringAlignment.Center : StringAlignment.Near })
                 for (int i = 0; i < 3; i++)
                 {
                     sf.Alignment = (StringAlignment)i;
-                    g.DrawString(texts[i], a.Font, Brushes.Black, r, sf);
+                    g.DrawString(texts[i], a.Font, Brushes.Black, Scale(r, pt), sf);
                 }
         }
 
-        static void DrawRow(Graphics g, object[] cells, Font font, int x, int y, int w)
+        static void DrawRow(Graphics g, object[] cells, Font font, int x, int y, int w, float pt)
         {
             for (int i = 0; i < cells.Length; i++)
             {
                 Rectangle r = new Rectangle(x + i * w, y, w, LineHeight);
                 g.DrawRectangle(Pens.Gray, r);
-                g.DrawString(Convert.ToString(cells[i]), font, Brushes.Black, r);
+                g.DrawString(Convert.ToString(cells[i]), font, Brushes.Black, Scale(r, pt), NoClip);
             }
         }
 
@@ -193,7 +200,7 @@ namespace DevExpress.XtraPrinting
                     {
                         Rectangle page = new Rectangle(10, 10 + i * (size.Height + 10), size.Width, size.Height);
                         e.Graphics.FillRectangle(Brushes.White, page);
-                        Render(e.Graphics, MarginBounds(page), ps.Pages[i]);
+                        Render(e.Graphics, MarginBounds(page), ps.Pages[i], 1f);
                     }
                 };
                 form.Controls.Add(panel);
@@ -216,7 +223,7 @@ namespace DevExpress.XtraPrinting
                 int next = 0;
                 doc.PrintPage += (s, e) =>
                 {
-                    Render(e.Graphics, e.MarginBounds, ps.Pages[next++]);
+                    Render(e.Graphics, e.MarginBounds, ps.Pages[next++], 0.72f);
                     e.HasMorePages = next < ps.Pages.Count;
                 };
                 doc.Print();

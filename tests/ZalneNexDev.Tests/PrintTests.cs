@@ -88,8 +88,12 @@ namespace ZalneNexDev.Tests
             Assert.Equal(new object[] { 3, 1, "n3" }, p.Rows[2]);
 
             int before = Jobs().Length;
-            DevPrint.Print(Grid(3), "销售单", "第一联", false);
+            DevPrint.Print(Grid(3), "Sales", "Copy1", false);
             Assert.Equal(before + 1, Jobs().Length);
+            // On paper: the title, every cell and the footer; a printed tree's nodes.
+            Assert.Matches(" Sales ID ParentID Name 1 n1 2 1 n2 3 1 n3 .* 1 of 1 Copy1 ", Printed());
+            DevFunc.DevTreePrint(new TreeList { DataSource = Table(3) }, "Dept", false);
+            Assert.Matches(" Dept ID ParentID Name 1 n1 2 1 n2 3 1 n3 ", Printed());
         }
 
         [Fact]
