@@ -233,9 +233,9 @@ namespace ZalneNex.Dev
             switch (format)
             {
                 case FormatType.Date:
-                    // The field is wrapped in SQLite strftime so it is compared as 'yyyy-MM-dd
-                    // HH:mm:ss' text; strField is inserted as written.
-                    strWhere = String.Format("strftime('%Y-%m-%d %H:%M:%S', {2}) between '{0}' and '{1}'", dtStart.ToString("yyyy-MM-dd"), dtEnd.ToString("yyyy-MM-dd"), strField);
+                    // The field is wrapped in SQLite strftime so it is compared as 'yyyy-MM-dd'
+                    // text; strField is inserted as written.
+                    strWhere = String.Format("strftime('%Y-%m-%d', {2}) between '{0}' and '{1}'", dtStart.ToString("yyyy-MM-dd"), dtEnd.ToString("yyyy-MM-dd"), strField);
                     break;
                 case FormatType.FullDate:
                     // strftime cuts off milliseconds, so the ".999" end still includes every

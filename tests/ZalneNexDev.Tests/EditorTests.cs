@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Collections.Generic;
+using System.Data.Common;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -113,7 +114,21 @@ namespace ZalneNexDev.Tests
             for (int i = 0; i < 3; i++)
             {
                 Assert.Equal(expected[i], DevDateEdit.FormatBetweenDateTime(ds, de, formats[i]));
-                Assert.Equal("strftime('%Y-%m-%d %H:%M:%S', d.BillDate) " + expected[i], DevDateEdit.FormatBetweenDateTime(ds, de, formats[i], "d.BillDate"));
+                Assert.Equal((i == 0 ? "strftime('%Y-%m-%d', d.BillDate) " : "strftime('%Y-%m-%d %H:%M:%S', d.BillDate) ") + expected[i], DevDateEdit.FormatBetweenDateTime(ds, de, formats[i], "d.BillDate"));
+            }
+            // On SQLite (Mono's own provider) a date range holds its last day, stored as a date or a date and time.
+            using (DbConnection db = (DbConnection)Activator.CreateInstance(Type.GetType("Mono.Data.Sqlite.SqliteConnection, Mono.Data.Sqlite, Version=4.0.0.0, Culture=neutral, PublicKeyToken=0738eb9f132ed756"), "Data Source=:memory:"))
+            {
+                db.Open();
+                DbCommand c = db.CreateCommand();
+                c.CommandText = "create table d (BillDate); insert into d values ('2024-02-10'), ('2024-02-29 18:30:00'), ('2024-03-01')";
+                c.ExecuteNonQuery();
+                Func<int, int, object> count = (d1, d2) =>
+                {
+                    c.CommandText = "select count(*) from d where " + DevDateEdit.FormatBetweenDateTime(new DateTime(2024, 2, d1), new DateTime(2024, 2, d2), FormatType.Date, "BillDate");
+                    return c.ExecuteScalar();
+                };
+                Assert.Equal(new object[] { 2L, 1L }, new[] { count(10, 29), count(10, 10) });
             }
 
             Assert.Equal(new[] { "2013-01-05", "2013-01-05 17:45:10", "2013-01-05 23:59:59.999", "2013-01-05 23:59:59" },
