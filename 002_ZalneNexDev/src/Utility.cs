@@ -18,9 +18,7 @@ namespace ZalneNex.Dev
         /// </summary>
         public static void Init()
         {
-            // The controller is a local that is configured and then dropped; nothing keeps a
-            // reference to it.
-            ToolTipController ctl = new ToolTipController();
+            ToolTipController ctl = ToolTipController.DefaultController;
             ctl.AllowHtmlText = true;
             ctl.ToolTipType = ToolTipType.SuperTip; 
         }

@@ -77,6 +77,8 @@ namespace DevExpress.Utils
 
     public class ToolTipController : Component
     {
+        /// <summary>The program's default controller.</summary>
+        public static ToolTipController DefaultController { get; } = new ToolTipController();
         public bool AllowHtmlText { get; set; }
         public ToolTipType ToolTipType { get; set; }
     }

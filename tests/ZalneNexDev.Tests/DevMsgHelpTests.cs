@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using DevExpress.Utils;
 using Xunit;
 using ZalneNex.Dev;
 using ZalneNex.Dev.Utility;
@@ -100,6 +101,9 @@ namespace ZalneNexDev.Tests
             Assert.Equal(new[] { "保存", "保存当前单据" }, new[] { h.Title, h.Text });
             h = XmlHelp.FindHelp("2");
             Assert.Equal(new[] { "", "" }, new[] { h.Title, h.Text });
+            // Init sets up the program's default tool tips: HTML text, super tips.
+            XmlHelp.Init();
+            Assert.Equal(new object[] { true, ToolTipType.SuperTip }, new object[] { ToolTipController.DefaultController.AllowHtmlText, ToolTipController.DefaultController.ToolTipType });
         }
 
         static List<string> Run(BackWorker w)
