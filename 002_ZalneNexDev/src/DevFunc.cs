@@ -355,9 +355,8 @@ namespace ZalneNex.Dev
         /// <param name="args">检索条件，第一个参数是查询的列名，第二个参数是查询的值，依次类推</param>
         public static void SelectGridRow(GridView gridView, params string[] args)
         {
-            // The grid's DataSource must be a DataTable. The row's position in dt.Rows is used as
-            // the row handle, which only matches while the view is not sorted, filtered or
-            // grouped.
+            // The grid's DataSource must be a DataTable; the row's position in dt.Rows is turned
+            // into the view's row handle.
             DataTable dt = gridView.GridControl.DataSource as DataTable;
             int i = 0;
             foreach (DataRow dr in dt.Rows)
@@ -377,7 +376,7 @@ namespace ZalneNex.Dev
                 {
                     // The first matching row is both focused and scrolled to the top; when nothing
                     // matches, the selection is left as it was.
-                    SelectGridRow(gridView, i, i);
+                    SelectGridRow(gridView, gridView.GetRowHandle(i), gridView.GetRowHandle(i));
                     return;
                 }
                 i++;

@@ -139,6 +139,15 @@ namespace ZalneNexDev.Tests
                 Assert.Equal(7, view.FocusedRowHandle);
                 DevFunc.SelectGridRow(view, "Name", "Bob7", "Code", "c1");
                 Assert.Equal(7, view.FocusedRowHandle);
+                // On a sorted or filtered view too, the row that matches is the one selected.
+                view.SortInfo.Add(view.Columns["Name"], System.ComponentModel.ListSortDirection.Descending);
+                DevFunc.SelectGridRow(view, "Code", "c7");
+                Assert.Equal("c7", view.GetRowCellValue(view.GetSelectedRows().Single(), "Code"));
+                view.SortInfo.Clear();
+                view.Columns["Amount"].FilterInfo = new ColumnFilterInfo("Amount > 10");
+                DevFunc.SelectGridRow(view, "Code", "c15");
+                Assert.Equal("c15", view.GetRowCellValue(view.FocusedRowHandle, "Code"));
+                view.Columns["Amount"].ClearFilter();
                 // By handle: only that row stays selected and the top row never goes below it.
                 DevFunc.SelectGridRow(view, 3, 10);
                 Assert.Equal(3, view.FocusedRowHandle);
