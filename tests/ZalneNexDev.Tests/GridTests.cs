@@ -286,7 +286,10 @@ namespace ZalneNexDev.Tests
         {
             TestGrid grid;
             GridView view;
-            using (Host(People(12), out grid, out view))
+            // An empty cell (Dan5's) is skipped, not the end of the scan.
+            DataTable t = People(12);
+            t.Rows[5]["Name"] = DBNull.Value;
+            using (Host(t, out grid, out view))
             {
                 DevGridKeyFinder.InitInstance(view, "Name");
                 List<int> rows = new List<int>();

@@ -47,10 +47,10 @@ namespace ZalneNex.Dev.Utility
                 for (int nRow = 0; nRow < table.Rows.Count; nRow++)
                 {
                     // Row handles are assumed to follow table order. A null or non-string cell
-                    // stops the scan, so later rows are never searched.
+                    // is skipped.
                     string strValue = m_gridView.GetRowCellValue(nRow, m_strFieldName) as string;
                     if (strValue == null)
-                        break;
+                        continue;
                     // Case-sensitive match against the upper-case key name.
                     if (strValue.StartsWith(strKey))
                     {
