@@ -74,7 +74,7 @@ namespace ZalneNex.Dev
             // as the default file name; '<' and '>' become brackets to keep their meaning.
             strTitle = strTitle.Replace('/', '-');
             strTitle = strTitle.Replace('\\', '-');
-            strTitle = strTitle.Replace('/', '-');
+            strTitle = strTitle.Replace('"', '-');
             strTitle = strTitle.Replace(':', '-');
             strTitle = strTitle.Replace('*', '-');
             strTitle = strTitle.Replace('?', '-');
@@ -119,7 +119,7 @@ namespace ZalneNex.Dev
         {
             strTitle = strTitle.Replace('/', '-');
             strTitle = strTitle.Replace('\\', '-');
-            strTitle = strTitle.Replace('/', '-');
+            strTitle = strTitle.Replace('"', '-');
             strTitle = strTitle.Replace(':', '-');
             strTitle = strTitle.Replace('*', '-');
             strTitle = strTitle.Replace('?', '-');

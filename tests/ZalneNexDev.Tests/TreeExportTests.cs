@@ -146,12 +146,12 @@ namespace ZalneNexDev.Tests
             DevFunc.AddColumn(view, "金额", "Amount", 80, true);
             grid.DataSource = Nodes(typeof(int));
             string file = Path.Combine(dir, "grid.xls");
-            Assert.Equal(new[] { "销售-2024-Q1(1)" }, Drive(file, () => DevFunc.ExportExcel(grid, "销售/2024:Q1<1>")));
+            Assert.Equal(new[] { "销售-2024--Q1-(1)" }, Drive(file, () => DevFunc.ExportExcel(grid, "销售/2024:\"Q1\"<1>")));
             Assert.Equal("名称|金额", Sheet(file)[0]);
             Assert.Equal("B|" + (-1m).ToString("c"), Sheet(file)[3]);
 
             file = Path.Combine(dir, "tree.xls");
-            Assert.Equal(new[] { "树-a-b" }, Drive(file, () => DevFunc.ExportExcel(Tree(Nodes(typeof(int))), "树\\a|b")));
+            Assert.Equal(new[] { "树-a--b-" }, Drive(file, () => DevFunc.ExportExcel(Tree(Nodes(typeof(int))), "树\\a|\"b\"")));
             Assert.Equal(new[] { "Amount|名称", "10|Root", "2.5|A", "0.5|A1", "-1|B", "7|Other" }, Sheet(file));
         }
 
