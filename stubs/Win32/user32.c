@@ -74,7 +74,7 @@ static int x_clipboard_set(const uint16_t *text)
 {
     size_t n = 0, inlen, outlen;
     char *in, *out, *buf;
-    int fd[2], status, fdn;
+    int fd[2], status, fdn, written;
     iconv_t cd;
     pid_t pid;
 
@@ -100,11 +100,11 @@ static int x_clipboard_set(const uint16_t *text)
         _exit(127);
     }
     close(fd[0]);
-    if (pid > 0 && write(fd[1], buf, out - buf) != out - buf)
-        pid = -1;
+    written = pid > 0 && write(fd[1], buf, out - buf) == out - buf;
     close(fd[1]);
     free(buf);
-    return pid > 0 && waitpid(pid, &status, 0) == pid && WIFEXITED(status) && WEXITSTATUS(status) == 0;
+    /* A started xsel is always waited for, even when the text did not reach it. */
+    return pid > 0 && waitpid(pid, &status, 0) == pid && written && WIFEXITED(status) && WEXITSTATUS(status) == 0;
 }
 
 /* The clipboard owns the memory handle it is given (Marshal.AllocHGlobal is malloc under Mono).
