@@ -18,6 +18,8 @@ namespace ZalneNex.Tests
             Assert.Equal("庚辰", d2.YearGan.Name + d2.YearZhi.Name);
             Assert.Equal("癸巳", d2.DayGan.Name + d2.DayZhi.Name);
             Assert.Equal("午", d2.TimeZhi.Name);
+            // Past the table (2051) the year is counted from 1 January instead of searching forever.
+            Assert.True(System.Threading.Tasks.Task.Run(() => new THQDate(2050, 12, 31, 23, 0, 0).YearGan).Wait(10000));
             Assert.Contains("农历 正月初一", THQDate.ShowFullString2(new DateTime(2024, 2, 10)));
             Assert.Equal(etDiZhi.dzZi, TDiZhi.IncDZ(etDiZhi.dzHai, 1));
             Assert.Equal(etDiZhi.dzXu, TDiZhi.IncDZ(etDiZhi.dzZi, -14));
@@ -30,9 +32,9 @@ namespace ZalneNex.Tests
             // 2023 has a leap second month, so its third month is the calendar's fourth.
             Assert.Equal(new DateTime(2023, 4, 20), THQDate.GetLunisolarDate(2023, 3, 1));
             Assert.Equal(new DateTime(2001, 6, 21), THQDate.GetLunisolarDate(2001, 5, 1));
-            // Every leap month of the table's years is the one the calendar has.
+            // Every leap month of the table's years (1901..2050, as CnData) is the one the calendar has.
             var cal = new System.Globalization.ChineseLunisolarCalendar();
-            for (int y = 1982; y <= 2042; y++)
+            for (int y = 1901; y <= 2050; y++)
             {
                 int leap = cal.GetLeapMonth(y);
                 for (int m = 1; m <= 12; m++)

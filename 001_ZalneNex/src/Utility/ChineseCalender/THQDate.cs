@@ -628,10 +628,10 @@ namespace ZalneNex.Utility.ChineseCalender
 		private DateTime GetZyCy( int y )
 		{
 			var dt = new DateTime(y,1,1);
-			while(true)
+			while(dt.Year==y)
 			{
 				// Searches forward day by day for lunar 1st month day 1. Outside 1901 to 2050
-				// CnDateOfDate returns 0, so this loop never ends.
+				// CnDateOfDate returns 0, so the search ends with the year and 1 January is used.
 				int m = System.Math.Abs(CnDateOfDate(dt)/100);
 				int d = System.Math.Abs(CnDateOfDate(dt)%100);
 				if( m==1 && d ==1 )  //正月初一就是春节：
@@ -641,6 +641,7 @@ namespace ZalneNex.Utility.ChineseCalender
 				}
 				dt = dt.AddDays(1);
 			}
+			return new DateTime(y,1,1);
 		}
 
 		#endregion
@@ -900,10 +901,8 @@ namespace ZalneNex.Utility.ChineseCalender
 		static public string ShowFullString()
 		{
 			var thq = new THQDate();
-			// The time part uses a second DateTime.Now call, so near a day boundary it can differ
-			// from thq.
 			string sStr = string.Format( "农历 {0} {1} {2}", thq.CNDate,thq.LongCNWeek,
-										DateTime.Now.ToString( "yyyy-MM-dd HH:mm:ss" ) );
+										thq.Date.ToString( "yyyy-MM-dd HH:mm:ss" ) );
 			return sStr;
 		}
 
@@ -914,8 +913,8 @@ namespace ZalneNex.Utility.ChineseCalender
 		static public string ShowFullString2()
 		{
 			var thq = new THQDate();
-			string sStr = string.Format( "{0} {1} 农历 {2} 当前时间:{3}",DateTime.Now.ToString("yyyy年MM月dd日"),thq.LongCNWeek,thq.CNDate,
-										DateTime.Now.ToString( "HH:mm:ss" ) );
+			string sStr = string.Format( "{0} {1} 农历 {2} 当前时间:{3}",thq.Date.ToString("yyyy年MM月dd日"),thq.LongCNWeek,thq.CNDate,
+										thq.Date.ToString( "HH:mm:ss" ) );
 			return sStr;
 		}
 
@@ -1027,6 +1026,35 @@ namespace ZalneNex.Utility.ChineseCalender
 
 					// Year maps to the number of the month that is repeated in that year. Years
 					// not listed are treated as having no leap month.
+					m_dictRunMonth.Add(1903,5);
+					m_dictRunMonth.Add(1906,4);
+					m_dictRunMonth.Add(1909,2);
+					m_dictRunMonth.Add(1911,6);
+					m_dictRunMonth.Add(1914,5);
+					m_dictRunMonth.Add(1917,2);
+					m_dictRunMonth.Add(1919,7);
+					m_dictRunMonth.Add(1922,5);
+					m_dictRunMonth.Add(1925,4);
+					m_dictRunMonth.Add(1928,2);
+					m_dictRunMonth.Add(1930,6);
+					m_dictRunMonth.Add(1933,5);
+					m_dictRunMonth.Add(1936,3);
+					m_dictRunMonth.Add(1938,7);
+					m_dictRunMonth.Add(1941,6);
+					m_dictRunMonth.Add(1944,4);
+					m_dictRunMonth.Add(1947,2);
+					m_dictRunMonth.Add(1949,7);
+					m_dictRunMonth.Add(1952,5);
+					m_dictRunMonth.Add(1955,3);
+					m_dictRunMonth.Add(1957,8);
+					m_dictRunMonth.Add(1960,6);
+					m_dictRunMonth.Add(1963,4);
+					m_dictRunMonth.Add(1966,3);
+					m_dictRunMonth.Add(1968,7);
+					m_dictRunMonth.Add(1971,5);
+					m_dictRunMonth.Add(1974,4);
+					m_dictRunMonth.Add(1976,8);
+					m_dictRunMonth.Add(1979,6);
 					m_dictRunMonth.Add(1982,4);
 					m_dictRunMonth.Add(1984,10);
 					m_dictRunMonth.Add(1987,6);
@@ -1050,6 +1078,9 @@ namespace ZalneNex.Utility.ChineseCalender
 					m_dictRunMonth.Add(2036,6);
 					m_dictRunMonth.Add(2039,5);
 					m_dictRunMonth.Add(2042,2);
+					m_dictRunMonth.Add(2044,7);
+					m_dictRunMonth.Add(2047,5);
+					m_dictRunMonth.Add(2050,3);
 				}
 				return m_dictRunMonth;
 			}
