@@ -194,7 +194,7 @@ namespace ZalneNex.Tests
         class Server : IMsgServer
         {
             public event EventHandler Msg;
-            public void Raise() { Msg(this, EventArgs.Empty); }
+            public void Raise() { if (Msg != null) Msg(this, EventArgs.Empty); }
         }
 
         [Fact]
@@ -217,6 +217,21 @@ namespace ZalneNex.Tests
                 server.Raise();
                 Assert.Equal(2, c1.Got);
                 Assert.Equal(1, c2.Got);
+                // Creating it again on the same server subscribes no child twice.
+                MsgHandler.CreateHandler(server, main);
+                server.Raise();
+                Assert.Equal(3, c1.Got);
+                // A closed child, and a client added before its server was replaced, leave the servers.
+                Client c3 = new Client();
+                c3.Show(); Pump();
+                h.AddClient(c3);
+                Server server2 = new Server();
+                MsgHandler.CreateHandler(server2, main);
+                c1.Close(); c3.Close(); Pump();
+                server.Raise();
+                server2.Raise();
+                Assert.Equal(0, c3.Got);
+                Assert.Equal(3, c1.Got);
             }
             MsgHandler.ThisHandler = null;
         }
@@ -290,7 +305,7 @@ namespace ZalneNex.Tests
 
         /// <summary>Both suffix handlers on one form under the given [scanner-suffix] settings: the keys the
         /// text box saw, then those DoClearSuffix swallowed.</summary>
-        static Keys[][] ScannerSuffix(int interval, string suffix, System.Action press)
+        static Keys[][] ScannerSuffix(int interval, string suffix, System.Action<TextBox> press)
         {
             IniEx.IniWriteValue("scanner-suffix", "use", "1");
             IniEx.IniWriteValue("scanner-suffix", "interval", interval.ToString());
@@ -305,7 +320,7 @@ namespace ZalneNex.Tests
                 f.KeyDown += (s, e) => { if (ex.DoClearSuffix(tb, e)) swallowed.Add(e.KeyCode); };
                 tb.Focus();
                 System.Threading.Thread.Sleep(interval + 100);
-                press();
+                press(tb);
             }
             return new[] { seen.ToArray(), swallowed.ToArray() };
         }
@@ -313,7 +328,11 @@ namespace ZalneNex.Tests
         [Fact]
         public void ScannerSuffix_KeyRightAfterEnterIsSwallowed()
         {
-            Keys[][] keys = ScannerSuffix(500, "41,,5f", () => Press("ab{ENTER}ab"));   // Keys.A and Keys.Sleep
+            Keys[][] keys = ScannerSuffix(500, "41,,5f", tb =>   // Keys.A and Keys.Sleep
+            {
+                Press("ab{ENTER}"); Press("a"); Press("b");
+                Assert.Equal("abb", tb.Text);   // the swallowed key's character does not reach the box either
+            });
             Assert.Equal(new[] { Keys.A, Keys.B, Keys.Enter, Keys.B }, keys[0]);
             Assert.Equal(new[] { Keys.A }, keys[1]);
         }
@@ -321,7 +340,7 @@ namespace ZalneNex.Tests
         [Fact]
         public void ScannerSuffix_SecondEnterOfTheScannerIsSwallowed()
         {
-            Keys[][] keys = ScannerSuffix(300, "0d", () =>
+            Keys[][] keys = ScannerSuffix(300, "0d", tb =>
             {
                 Press("4711{ENTER}{ENTER}");
                 System.Threading.Thread.Sleep(650);

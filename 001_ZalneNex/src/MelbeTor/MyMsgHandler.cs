@@ -117,11 +117,12 @@ namespace ZalneNex.MelbeTor
             m_main = fMain;
         }
         /// <summary>
-        /// Each call adds handlers again without removing those on the previous server, so a child
-        /// already attached to the same server receives every message twice.
+        /// Moves each MDI child from the previous server to this one, so a child receives every
+        /// message once, and leaves the server when it closes.
         /// </summary>
         public void SetServer(IMsgServer server)
         {
+            IMsgServer old = m_server;
             m_server = server;
 
             if (m_main != null)
@@ -133,7 +134,11 @@ namespace ZalneNex.MelbeTor
                     if (client != null)
                     {
                         // 添加client到信息接收列表
+                        if (old != null) old.Msg -= new EventHandler(client.AcceptMsg);
                         m_server.Msg += new EventHandler(client.AcceptMsg);
+                        // 用Close事件离开信息接收列表
+                        child.FormClosed -= new FormClosedEventHandler(Client_FormClosed);
+                        child.FormClosed += new FormClosedEventHandler(Client_FormClosed);
                     }
                 }
             }
@@ -151,7 +156,9 @@ namespace ZalneNex.MelbeTor
 
             // 添加client到信息列表
             m_server.Msg += new EventHandler(client.AcceptMsg);
-            // 用Close事件离开信息接收列表
+            // 用Close事件离开信息接收列表（也离开添加时的服务器，即使它已被替换）
+            IMsgServer server = m_server;
+            fClient.FormClosed += delegate { server.Msg -= new EventHandler(client.AcceptMsg); };
             fClient.FormClosed += new FormClosedEventHandler(Client_FormClosed);
         }
 

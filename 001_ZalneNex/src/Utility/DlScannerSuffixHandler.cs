@@ -87,7 +87,7 @@ namespace ZalneNex.Utility {
 					// A listed key is swallowed only within the interval after Enter, default 100
 					// ms; the same key typed later by hand passes through.
 					if (span.TotalMilliseconds < m_interval) {
-						e.Handled = true;
+						e.SuppressKeyPress = true;
 						if (m_bLog) {
 							File.AppendAllText(CONFIG_SEC + ".log", "handled: " + System.Convert.ToString((int)(e.KeyCode), 16) + "  " + e.KeyCode.ToString() + "\r\n");
 							Console.WriteLine("handled: " + System.Convert.ToString((int)(e.KeyCode), 16) + "  " + e.KeyCode.ToString() + "\r\n");

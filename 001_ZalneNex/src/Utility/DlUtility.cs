@@ -99,7 +99,7 @@ namespace ZalneNex.Utility
                // the same key 150 ms later is passed on.
                if (span.TotalMilliseconds < m_interval)
                {
-                   e.Handled = true;
+                   e.SuppressKeyPress = true;
                    if (m_bLog)
                    {
                        File.AppendAllText(CONFIG_SEC + ".log", "handled: " + Convert.ToString((int)e.KeyCode, 16) + "  " + e.KeyCode.ToString()+"\r\n");
@@ -466,9 +466,11 @@ namespace ZalneNex.Utility
             }
             IntPtr hGlobal = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(text);
 
-            SetClipboardData(CF_UNICODETEXT, hGlobal);
+            bool bSet = SetClipboardData(CF_UNICODETEXT, hGlobal);
+            // The clipboard owns the memory only when it took the data.
+            if (!bSet) System.Runtime.InteropServices.Marshal.FreeHGlobal(hGlobal);
             CloseClipboard();
-            return true;
+            return bSet;
         }
     }
 
@@ -692,7 +694,8 @@ namespace ZalneNex.Utility
                {
                    dStart = DateTime.Now.Ticks;
                    long nTime = GetLastInputTime();
-                   if (q != null) q(nTime);
+                   Func h = q;
+                   if (h != null) h(nTime);
                }
                // Sleeping for 1 ms keeps the loop from spinning hot between the once-a-second
                // checks.
@@ -725,8 +728,9 @@ namespace ZalneNex.Utility
            else
            {
                // Both values are millisecond tick counts since boot. For example, TickCount 50000
-               // and dwTime 47000 give 3000 ms idle.
-               return System.Environment.TickCount - inf.dwTime;
+               // and dwTime 47000 give 3000 ms idle. Both wrap after 49.7 days, so the difference
+               // is taken as unsigned.
+               return (uint)System.Environment.TickCount - inf.dwTime;
            }
        }
    }
