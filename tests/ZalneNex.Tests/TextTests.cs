@@ -47,6 +47,10 @@ namespace ZalneNex.Tests
             // Two hex digits a byte: the 0x00 and 0x0? bytes keep their zeros.
             Assert.Equal("900150983cd24fb0d6963f7d28e17f72", MD5Hashing.HashString("utf-8", "abc"));
             Assert.Equal("d41d8cd98f00b204e9800998ecf8427e", MD5Hashing.HashString(""));
+            // Threads sharing the hasher each get the right digest.
+            string[] got = new string[4000];
+            System.Threading.Tasks.Parallel.For(0, got.Length, i => got[i] = MD5Hashing.HashString("utf-8", "abc"));
+            Assert.All(got, h => Assert.Equal("900150983cd24fb0d6963f7d28e17f72", h));
         }
 
         [Serializable]

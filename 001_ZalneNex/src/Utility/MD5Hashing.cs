@@ -8,8 +8,8 @@ namespace ZalneNex.Utility
     public sealed class MD5Hashing
     {
         /// <summary>
-        /// A single shared MD5 instance; HashAlgorithm instances are not thread-safe, so concurrent
-        /// calls can corrupt results.
+        /// A single shared MD5 instance; HashAlgorithm instances are not thread-safe, so each use
+        /// holds its lock.
         /// </summary>
         private static MD5 md5 = MD5.Create();
 
@@ -40,7 +40,8 @@ namespace ZalneNex.Utility
         {
             // The same text gives different hashes under different code pages, so stored hashes
             // must use the same page every time.
-            byte[] stringBytes = md5.ComputeHash(Encoding.GetEncoding(codeName).GetBytes(sourceString));
+            byte[] stringBytes;
+            lock (md5) stringBytes = md5.ComputeHash(Encoding.GetEncoding(codeName).GetBytes(sourceString));
 
             StringBuilder sb = new StringBuilder();
             for (int counter = 0; counter < stringBytes.Length; counter++)
