@@ -103,14 +103,15 @@ namespace ZalneNex
                     strFile = AppDomain.CurrentDomain.BaseDirectory + strFile;
                 }
 
-                System.Diagnostics.Process ps = new System.Diagnostics.Process();
-
-                ps.StartInfo.FileName = strFile;
-                if (strArgs.Length > 0)
+                using (System.Diagnostics.Process ps = new System.Diagnostics.Process())
                 {
-                    ps.StartInfo.Arguments = string.Join(" ", strArgs);
+                    ps.StartInfo.FileName = strFile;
+                    if (strArgs.Length > 0)
+                    {
+                        ps.StartInfo.Arguments = string.Join(" ", strArgs);
+                    }
+                    ps.Start();
                 }
-                ps.Start();
                 return true;
             }
             catch (System.Exception unknown)

@@ -20,10 +20,8 @@ namespace ZalneNex.Utility {
 
 			try {
 				MemoryStream ms = new MemoryStream(data);
+				// GDI+ may need the source stream for the image's lifetime, so it is left open.
 				Image img = Image.FromStream(ms);
-				// GDI+ may need the source stream for the image's lifetime, so closing it here can
-				// make later use of the image fail.
-				ms.Close();
 				return img;
 			} catch (Exception exception) {
 				PublicFunc.ShowLog(exception, MethodInfo.GetCurrentMethod());
@@ -65,6 +63,7 @@ namespace ZalneNex.Utility {
 			MemoryStream imgb = new MemoryStream(byData);
 			Image img = Image.FromStream(imgb);
 			img.Save(file);
+			img.Dispose();
 
 			imgb.Close();
 			return file;

@@ -15,7 +15,8 @@ namespace ZalneNex.Utility {
 		public static List<string> FontList {
 			get {
 				if (m_FontList == null) {
-					m_FontList = new List<string>();
+					// Filled in a local list, so a second reader never sees a partly filled one.
+					List<string> list = new List<string>();
 					InstalledFontCollection fonts = new InstalledFontCollection();
 					FontFamily[] ffs = fonts.Families;
 
@@ -23,12 +24,13 @@ namespace ZalneNex.Utility {
 						try {
 							// Families offering neither regular nor bold are left out.
 							if (ff.IsStyleAvailable(FontStyle.Regular) || ff.IsStyleAvailable(FontStyle.Bold)) {
-								m_FontList.Add(ff.Name);
+								list.Add(ff.Name);
 							}
 						} catch (Exception exp) {
 							DlLog.Log(exp, "FontList");
 						}
 					}
+					m_FontList = list;
 				}
 
 				return m_FontList;

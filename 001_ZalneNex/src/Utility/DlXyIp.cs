@@ -24,14 +24,15 @@ namespace ZalneNex.Utility {
 				req.ContentType = "application/json";
 				req.Method = "POST";
 				byte[] bys = Encoding.UTF8.GetBytes("from quadelix");
-				Stream reqStream = req.GetRequestStream();
-				reqStream.Write(bys, 0, bys.Length);
-				reqStream.Close();
-				reqStream = req.GetResponse().GetResponseStream();
-				StreamReader sr = new StreamReader(reqStream);
-				string strJson = sr.ReadToEnd();
-				sr.Close();
-				reqStream.Close();
+				string strJson;
+				using (Stream reqStream = req.GetRequestStream()) {
+					reqStream.Write(bys, 0, bys.Length);
+				}
+				using (WebResponse resp = req.GetResponse()) {
+					StreamReader sr = new StreamReader(resp.GetResponseStream());
+					strJson = sr.ReadToEnd();
+					sr.Close();
+				}
 				strJson = strJson.Trim();
 
 				DlLog.Log(System.Reflection.MethodBase.GetCurrentMethod(), strUrl, "find ip ok: " + strJson);

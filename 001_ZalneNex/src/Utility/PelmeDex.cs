@@ -272,13 +272,15 @@ namespace ZalneNex.Utility
 
                 WebRequest webReq = WebRequest.Create(strUrl);
                 webReq.Timeout = 2000;
-                WebResponse wr = webReq.GetResponse();
-                Stream sr = wr.GetResponseStream();
-                StreamReader stm = new StreamReader(sr);
-                string ret = stm.ReadToEnd();
-                stm.Close();
-                sr.Close();
-                return ret;
+                using (WebResponse wr = webReq.GetResponse())
+                {
+                    Stream sr = wr.GetResponseStream();
+                    StreamReader stm = new StreamReader(sr);
+                    string ret = stm.ReadToEnd();
+                    stm.Close();
+                    sr.Close();
+                    return ret;
+                }
             }
             catch (Exception err)
             {

@@ -50,11 +50,13 @@ namespace ZalneNex.Utility
         {
             try
             {
-                RegistryKey rsParent = m_RegKey.OpenSubKey(m_ParentKey, true);
+                using (RegistryKey rsParent = m_RegKey.OpenSubKey(m_ParentKey, true))
                 // CreateSubKey opens strSubKey or creates it if absent. A string argument is
                 // stored as a REG_SZ value.
-                RegistryKey rsNode = rsParent.CreateSubKey(strSubKey);
-                rsNode.SetValue(strName, strValue);
+                using (RegistryKey rsNode = rsParent.CreateSubKey(strSubKey))
+                {
+                    rsNode.SetValue(strName, strValue);
+                }
                 return true;
             }
             catch (Exception ex)
@@ -93,13 +95,15 @@ namespace ZalneNex.Utility
         {
             try
             {
-                RegistryKey rsNode = m_RegKey.OpenSubKey(m_ParentKey + "\\" + strSubKey, true);
-                if (rsNode == null)
-                    return false;
-                string oValue = rsNode.GetValue(strName) as string;
-                if (oValue == null)
-                    return false;
-                return true;
+                using (RegistryKey rsNode = m_RegKey.OpenSubKey(m_ParentKey + "\\" + strSubKey, false))
+                {
+                    if (rsNode == null)
+                        return false;
+                    string oValue = rsNode.GetValue(strName) as string;
+                    if (oValue == null)
+                        return false;
+                    return true;
+                }
             }
             catch (Exception ex)
             {
@@ -115,14 +119,16 @@ namespace ZalneNex.Utility
         {
             try
             {
-                RegistryKey rsNode = m_RegKey.OpenSubKey(m_ParentKey + "\\" + strSubKey, true);
-                if (rsNode == null)
-                    return 1;
-                string oValue = rsNode.GetValue(strName) as string;
-                if (oValue == null)
-                    return 1;
-                strValue = oValue;
-                return 0;
+                using (RegistryKey rsNode = m_RegKey.OpenSubKey(m_ParentKey + "\\" + strSubKey, false))
+                {
+                    if (rsNode == null)
+                        return 1;
+                    string oValue = rsNode.GetValue(strName) as string;
+                    if (oValue == null)
+                        return 1;
+                    strValue = oValue;
+                    return 0;
+                }
             }
             catch (Exception ex)
             {
@@ -139,14 +145,16 @@ namespace ZalneNex.Utility
         {
             try
             {
-                RegistryKey rsParent = rsNode.OpenSubKey(strSubKey, true);
-                if (rsParent == null)
-                    return 1;
-                object oValue = rsParent.GetValue(strName);
-                if (oValue == null)
-                    return 1;
-                strValue = oValue.ToString();
-                return 0;
+                using (RegistryKey rsParent = rsNode.OpenSubKey(strSubKey, false))
+                {
+                    if (rsParent == null)
+                        return 1;
+                    object oValue = rsParent.GetValue(strName);
+                    if (oValue == null)
+                        return 1;
+                    strValue = oValue.ToString();
+                    return 0;
+                }
             }
             catch (Exception ex)
             {
@@ -161,14 +169,16 @@ namespace ZalneNex.Utility
         {
             try
             {
-                RegistryKey rsNode = m_RegKey.OpenSubKey(m_ParentKey + "\\" + strSubKey, true);
-                if (rsNode == null)
-                    return false;
-                object oValue = rsNode.GetValue(strName);
-                if (oValue == null)
-                    return false;
-                rsNode.DeleteValue(strName);
-                return true;
+                using (RegistryKey rsNode = m_RegKey.OpenSubKey(m_ParentKey + "\\" + strSubKey, true))
+                {
+                    if (rsNode == null)
+                        return false;
+                    object oValue = rsNode.GetValue(strName);
+                    if (oValue == null)
+                        return false;
+                    rsNode.DeleteValue(strName);
+                    return true;
+                }
             }
             catch (Exception ex)
             {

@@ -130,8 +130,8 @@ namespace ZalneNex.Utility
                 {
 
                     XmlNode root = m_doc.SelectSingleNode(m_strSection);
-                    // This handles a file whose root has a different name than Section; the new
-                    // root is appended to it.
+                    // A file whose root has a different name than Section cannot take a second
+                    // root: AppendChild throws and the write returns false.
                     if (null == root)
                     {
                         root = m_doc.CreateElement(m_strSection);

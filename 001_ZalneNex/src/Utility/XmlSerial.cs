@@ -95,10 +95,10 @@ namespace ZalneNex.Utility
             catch (Exception exSr) 
             {   
                 PublicFunc.ShowLog(exSr, MethodBase.GetCurrentMethod());
+                // A failed Serialize leaves partial XML, or nothing, so null is returned.
+                return null;
             }   
 
-            // After a failed Serialize, the stream can hold partial XML, or nothing, and that is
-            // what is returned.
             Stream.Position = 0;   
             StreamReader sr = new StreamReader(Stream);   
             string str = sr.ReadToEnd();     
@@ -129,11 +129,11 @@ namespace ZalneNex.Utility
             catch (Exception exSb) 
             {
                 PublicFunc.ShowLog(exSb, MethodBase.GetCurrentMethod());
+                // A failed serialize leaves a partial or empty stream, so null is returned.
+                return null;
             }   
 
             Stream.Position = 0;
-            // The array is sized from the stream length, so a failed serialize gives a partial or
-            // empty array, not null.
             byte[] data = new byte[Stream.Length];
             Stream.Read(data, 0, data.Length); 
             Stream.Dispose();
