@@ -257,7 +257,7 @@ namespace ZalneNex.Utility
             const string childKey = @"SOFTWARE\MICROSOFT\WINDOWS\CURRENTVERSION\RUN";
             try
             {
-                RegistryKey rsSub = m_RegKey.OpenSubKey(childKey, true);
+                RegistryKey rsSub = m_RegKey.OpenSubKey(childKey, false);
                 if (rsSub == null)
                     return "";
                 string strValue = rsSub.GetValue(strName) as string;
