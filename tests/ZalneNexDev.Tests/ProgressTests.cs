@@ -160,6 +160,18 @@ namespace ZalneNexDev.Tests
         }
 
         [Fact]
+        public void BackWorker_ProgressFuncThatThrowsEndsFailed()
+        {
+            using (dlgBackWorker dlg = new dlgBackWorker())
+            {
+                dlg.eProgressFunc += () => { throw new InvalidOperationException("no database"); };
+                DialogResult r = DevUi.Drive(dlg.ShowDialog, f => { if (dlg.simpleButton执行.Enabled) dlg.simpleButton执行.PerformClick(); });
+                Assert.Equal(DialogResult.Cancel, r);
+                Assert.Equal(dlg.m_strMsgFailed + " 退出(&C)", dlg.labelControlMsg.Text + " " + dlg.simpleButton执行.Text);
+            }
+        }
+
+        [Fact]
         public void BackWorker_RefusesCloseWhileRunningAndEndsFailed()
         {
             using (dlgBackWorker dlg = new dlgBackWorker())

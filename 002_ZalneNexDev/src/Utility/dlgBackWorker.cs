@@ -96,17 +96,26 @@ namespace ZalneNex.Dev.Utility
 		}
 		protected bool m_work_eWorker(object sender, params object[] args)
 		{
-			// With no handler attached, the job counts as a success. The status written here is
-			// picked up by the timer, which updates the controls.
+			// With no handler attached, the job counts as a success, and a handler that throws
+			// counts as a failure. The status written here is picked up by the timer, which
+			// updates the controls.
 			if (eProgressFunc != null)
 			{
-				if (eProgressFunc())
+				try
 				{
-					this.m_nStatus = 2;
+					if (eProgressFunc())
+					{
+						this.m_nStatus = 2;
+					}
+					else
+					{
+						this.m_nStatus = 3;
+					}
 				}
-				else
+				catch
 				{
 					this.m_nStatus = 3;
+					throw;
 				}
 			}
 			else
