@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using DevExpress.XtraEditors;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Grid;
@@ -143,8 +144,20 @@ namespace ZalneNex.Dev
             DevFunc.ShowWaitDialog(false, "请稍等...", "正在查询数据");
 
             // OnRefresh runs on a thread-pool thread; it must call EndRefreshAsync, on the UI
-            // thread, or the guard stays set and later calls do nothing.
-            OnRefresh.BeginInvoke(null, null);
+            // thread. If it throws instead, the error is logged and the refresh ended on the grid's
+            // thread, so the wait dialog closes and later calls run.
+            OnRefresh.BeginInvoke(delegate(IAsyncResult ar)
+            {
+                try
+                {
+                    OnRefresh.EndInvoke(ar);
+                }
+                catch (Exception ex)
+                {
+                    ZalneNex.PublicFunc.ShowLog(ex, MethodBase.GetCurrentMethod());
+                    gridView.GridControl.BeginInvoke(new MethodInvoker(EndRefreshAsync));
+                }
+            }, null);
         }
 
         /// <summary>

@@ -282,6 +282,23 @@ namespace ZalneNexDev.Tests
         }
 
         [Fact]
+        public void DevGrid_AsyncRefreshThatThrowsEndsAndTheNextOneRuns()
+        {
+            TestGrid grid;
+            GridView view;
+            using (Host(People(5), out grid, out view))
+            {
+                bool ran = false;
+                DevGrid.BeginRefreshAsync(view, () => { throw new InvalidOperationException("query failed"); });
+                for (int i = 0; i < 50 && Application.OpenForms.OfType<WaitDialogForm>().Any(); i++) DevUi.Pump();
+                Assert.Empty(Application.OpenForms.OfType<WaitDialogForm>());
+                DevGrid.BeginRefreshAsync(view, () => { ran = true; grid.BeginInvoke(new MethodInvoker(DevGrid.EndRefreshAsync)); });
+                for (int i = 0; i < 50 && Application.OpenForms.OfType<WaitDialogForm>().Any(); i++) DevUi.Pump();
+                Assert.True(ran);
+            }
+        }
+
+        [Fact]
         public void KeyFinder_CyclesRowsStartingWithTheTypedLetter()
         {
             TestGrid grid;
