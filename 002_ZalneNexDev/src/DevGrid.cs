@@ -253,6 +253,7 @@ namespace ZalneNex.Dev
             if (string.IsNullOrEmpty(strFilter))
             {
                 col.ClearFilter();
+                return;
             }
 
             col.FilterInfo = new ColumnFilterInfo(strFilter);
