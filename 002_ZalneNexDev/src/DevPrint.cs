@@ -113,7 +113,7 @@ namespace ZalneNex.Dev
             }
             else
             {
-                print.Print(printComponent);
+                print.Print(printComponent, strPrinterName);
             }
         }
 
