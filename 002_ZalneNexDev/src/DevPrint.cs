@@ -32,12 +32,12 @@ namespace ZalneNex.Dev
 
         public DevPrint()
         {
-            // This writes the static font name and page-number caption, so it changes them for
-            // every DevPrint in the process, not just this instance.
+            // The static font name and page-number caption change to English only while they
+            // still hold the Chinese defaults, so values a caller set are kept.
             if (ZalneNex.PublicFunc.m_bIsEnglish)
             {
-                m_strFontName = "Tahoma";
-                g_strPageNo = "Page [Page #]";
+                if (m_strFontName == "宋体") m_strFontName = "Tahoma";
+                if (g_strPageNo == "第[Page #]页") g_strPageNo = "Page [Page #]";
                 this.m_strHeaderNames[1] = "No page header…";
             }
         }
