@@ -293,13 +293,15 @@ namespace ZalneNex.Dev
             string strFieldNames = "";
 
             //Create Table 生成Excel文件中的表头
-            string strCreateTable = "Create Table " + strSheetName + " (";
+            // Sheet and column names are bracketed, so spaces and punctuation in them stay part of
+            // the name.
+            string strCreateTable = "Create Table [" + strSheetName + "] (";
             foreach (DataColumn col in dt.Columns)
             {
                 // Every column becomes varchar(200), so values are written as text and numbers
                 // lose their numeric type in the sheet.
-                strCreateTable += col.Caption + " varchar(200),";
-                strFieldNames += col.Caption + ",";
+                strCreateTable += "[" + col.Caption + "] varchar(200),";
+                strFieldNames += "[" + col.Caption + "],";
             }
             strCreateTable = strCreateTable.TrimEnd(',');
             strFieldNames = strFieldNames.TrimEnd(',');
@@ -318,7 +320,7 @@ namespace ZalneNex.Dev
                 {
                     // The command text is rebuilt for every row because the parameter count
                     // follows each row's ItemArray.
-                    strCreateTable = "INSERT INTO " + strSheetName + " (" + strFieldNames + ") VALUES (";
+                    strCreateTable = "INSERT INTO [" + strSheetName + "] (" + strFieldNames + ") VALUES (";
                     oleCmd.Parameters.Clear();
                     foreach (object o in dr.ItemArray)
                     {
