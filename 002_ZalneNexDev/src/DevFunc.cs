@@ -284,7 +284,14 @@ namespace ZalneNex.Dev
                 "Provider=Microsoft.Jet.OLEDB.4.0" +
                 ";Data Source=" + strPath +
                 ";Extended Properties=Excel 8.0;");
-            olePProvider.Open();
+            try
+            {
+                olePProvider.Open();
+            }
+            catch (Exception)
+            {
+                return false;
+            }
 
             // All sheet creation and row inserts run in one transaction, so a failed insert rolls
             // back the whole export.
