@@ -91,13 +91,14 @@ namespace ZalneNex.Dev
             {
                 try
                 {
-                    ExportXlsProvider prvExport = new ExportXlsProvider(dlg.FileName);
-                    // The export link writes the grid's main view with its current columns,
-                    // grouping and formatting to the xls provider.
-                    DevExpress.XtraGrid.Export.BaseExportLink link = grid.MainView.CreateExportLink(prvExport);
-                    link.ExportTo(true);
-                    // If ExportTo throws, this line is skipped and the provider is not disposed.
-                    prvExport.Dispose();
+                    // The provider is disposed even when ExportTo throws.
+                    using (ExportXlsProvider prvExport = new ExportXlsProvider(dlg.FileName))
+                    {
+                        // The export link writes the grid's main view with its current columns,
+                        // grouping and formatting to the xls provider.
+                        DevExpress.XtraGrid.Export.BaseExportLink link = grid.MainView.CreateExportLink(prvExport);
+                        link.ExportTo(true);
+                    }
                 }
                 catch (Exception e)
                 {
