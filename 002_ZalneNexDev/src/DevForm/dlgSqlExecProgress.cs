@@ -91,7 +91,7 @@ namespace ZalneNex.Dev.DevForm
 		void m_timer_Tick(object sender, EventArgs e)
 		{
 			TimeSpan totalTime = DateTime.Now.Subtract(m_dtStart);
-			string strTotalTime = string.Format("{0:00}:{1:00}:{2:000}", totalTime.Minutes, totalTime.Seconds, totalTime.Milliseconds);
+			string strTotalTime = string.Format("{0:00}:{1:00}:{2:000}", System.Math.Truncate(totalTime.TotalMinutes), totalTime.Seconds, totalTime.Milliseconds);
 			this.labelTime.Text = string.Format("用时：{0}", strTotalTime);
 
 			// Any status other than msRunning ends timing. Only msComplete closes the form with
