@@ -25,7 +25,13 @@ namespace ZalneNex.Dev.DevForm
 			dlg.dlg = sqlExec;
 			dlg.m_bShowConfig = bShowConfig;
 
-			return dlg.ShowDialog() == DialogResult.OK;
+			bool bOK = dlg.ShowDialog() == DialogResult.OK;
+			// The worker can outlive the dialog, so the dialog's handler is taken off before the
+			// dialog and its timer are disposed.
+			sqlExec.PostMessageHandler -= new SqlExecWorkerBase.PostMessage(dlg.m_import_PostMessageHandler);
+			dlg.m_timer.Dispose();
+			dlg.Dispose();
+			return bOK;
 		}
 
 		#region Designer
