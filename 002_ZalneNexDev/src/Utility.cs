@@ -165,10 +165,10 @@ namespace ZalneNex.Dev.Utility
         private bool bReturn;
         void m_worker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
-            // An exception in eWorker is not reported here; its details are only in e.Error, which
+            // An exception in eWorker is reported as false; its details are only in e.Error, which
             // is not passed on.
             if (eComplete != null)
-                eComplete.Invoke(bReturn, m_args);
+                eComplete.Invoke(bReturn && e.Error == null, m_args);
         }
 
         void m_worker_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
