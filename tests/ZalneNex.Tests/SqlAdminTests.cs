@@ -106,6 +106,18 @@ namespace ZalneNex.Tests
         }
 
         [Fact]
+        public void KillRemoteConnGivesFalseWhenItsPooledSessionWasEnded()
+        {
+            var sql = SqlConn.Instance;
+            Assert.True(sql.InitDb(fx.Server, fx.NewDb("zn_kill3"), SqlServerFixture.User, SqlServerFixture.Pswd, false));
+            object spid = SqlServerFixture.Scalar(sql.Connection, "select @@spid");
+            sql.CloseDb();
+            using (var master = fx.Open("master")) new SqlCommand("KILL " + spid, master).ExecuteNonQuery();
+            try { Assert.False(sql.KillRemoteConn()); }
+            finally { SqlConnection.ClearAllPools(); }
+        }
+
+        [Fact]
         public void BackupRestoreOverADbConnection()
         {
             string dir = Dir("br");

@@ -487,7 +487,7 @@ EXEC sp_attach_db @dbname = @name,
                     {
                         nTemp = dr.GetInt16(0);
                         str = dr.GetString(1).ToLower();
-                        dict.Add(nTemp, str);
+                        dict[nTemp] = str;
                     }
 
                     dr.Close();
@@ -508,7 +508,7 @@ EXEC sp_attach_db @dbname = @name,
 
                 return true;
             }
-            catch (System.Data.OleDb.OleDbException ex)
+            catch (SqlException ex)
             {
                 PublicFunc.ShowExceptionErr(ex, System.Reflection.MethodBase.GetCurrentMethod());
             }
