@@ -78,6 +78,14 @@ namespace ZalneNex.Tests
             Assert.True(sql.Commit());
             Assert.Equal("b", sql.ExecuteScale("select v from t"));
             Assert.True(sql.Commit());
+
+            // Closing ends a pending transaction: after reopening, commands and Commit run without it.
+            sql.BeginTrans();
+            sql.CloseDb();
+            Init("zn_trans");
+            Assert.False(sql.IsInTrans);
+            Assert.Equal(1, sql.ExecuteNonQuery("insert into t(v) values(@v)", new SqlParameter("@v", "c")));
+            Assert.True(sql.Commit());
         }
 
         [Fact]

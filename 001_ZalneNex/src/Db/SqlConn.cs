@@ -111,6 +111,7 @@ namespace ZalneNex.Db
             {
                 m_connection.Close();
             }
+            m_trans = null;
 
             if (OpenDb(strServer, strDbName, strUser, strPswd, bLocal))
             {
@@ -181,6 +182,7 @@ namespace ZalneNex.Db
         /// </summary>
         public bool CloseDb()
         {
+            m_trans = null;
             return CloseDb(m_connection);
         }
 
