@@ -186,13 +186,14 @@ MOVE '{4}_LOG' to '{3}'";
                     string strUser,
                     string strPswd)
         {
+            SqlConnection conn = null;
             try
             {
                 strDestDir = strDestDir.TrimEnd('\\');
                 //创建连接对象
                 string strConn = string.Format("server={0};Initial catalog={1};user ID={2};password={3};",
                     strServer, "master", strUser, strPswd);
-                SqlConnection conn = new SqlConnection(strConn);
+                conn = new SqlConnection(strConn);
                 conn.Open();
 
                 //获取当前数据库的连接
@@ -223,6 +224,10 @@ QuoteName(strDbName), QuoteText(strSourceFileName), QuoteText(strDestDir), Quote
             {
                 PublicFunc.ShowExceptionErr(ex, MethodInfo.GetCurrentMethod());
                 return false;
+            }
+            finally
+            {
+                conn?.Close();
             }
         }
         #endregion

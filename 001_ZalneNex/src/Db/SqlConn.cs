@@ -339,6 +339,7 @@ namespace ZalneNex.Db
         }
         public static bool RestoreDb(string strSourceFileName, string strDestDir, string strDbName, string strLogicName, string strServer, string strUser, string strPswd, bool bLocal, bool bEx)
         {
+            SqlConnection conn = null;
             try
             {
                 strDestDir = strDestDir.TrimEnd('\\');
@@ -353,7 +354,7 @@ namespace ZalneNex.Db
                     strConnDesc = string.Format("server={0};Initial catalog={1};user ID={2};password={3};", strServer, "master", strUser, strPswd);
                 }
 
-                SqlConnection conn = new SqlConnection(strConnDesc);
+                conn = new SqlConnection(strConnDesc);
                 conn.Open();
 
                 string strSql;
@@ -397,6 +398,13 @@ MOVE @dataName to @dataFile, MOVE @logName to @logFile";
                     throw ex;
                 }
             }
+            finally
+            {
+                if (conn != null)
+                {
+                    conn.Close();
+                }
+            }
 
             return false;
         }
@@ -411,6 +419,7 @@ MOVE @dataName to @dataFile, MOVE @logName to @logFile";
 
         public static bool AttatchDb(string strMdfFile, string strDbName, string strServer, string strUser, string strPswd, bool bLocal)
         {
+            SqlConnection conn = null;
             try
             {
                 string strConnDesc = "";
@@ -424,7 +433,7 @@ MOVE @dataName to @dataFile, MOVE @logName to @logFile";
                     strConnDesc = string.Format("server={0};Initial catalog={1};user ID={2};password={3};", strServer, "master", strUser, strPswd);
                 }
 
-                SqlConnection conn = new SqlConnection(strConnDesc);
+                conn = new SqlConnection(strConnDesc);
                 conn.Open();
 
                 string strSql;
@@ -457,6 +466,13 @@ EXEC sp_attach_db @dbname = @name,
             catch (Exception ex)
             {
                 PublicFunc.ShowExceptionErr(ex, System.Reflection.MethodBase.GetCurrentMethod());
+            }
+            finally
+            {
+                if (conn != null)
+                {
+                    conn.Close();
+                }
             }
 
             return false;
