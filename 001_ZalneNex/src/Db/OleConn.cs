@@ -22,7 +22,7 @@ namespace ZalneNex.Db
         /// <summary>
         /// 事务
         /// </summary>
-        public static OleDbTransaction Trans;
+        public OleDbTransaction Trans;
 
         #region **对象成员
 
@@ -31,8 +31,8 @@ namespace ZalneNex.Db
         /// </summary>
         public bool IsTrans
         {
-            // Trans is static and shared by every instance, so this reports a transaction begun
-            // through any of them.
+            // Trans belongs to this instance, so this reports only a transaction begun on its own
+            // connection.
             get { return null != Trans; }
         }
 
@@ -79,8 +79,9 @@ namespace ZalneNex.Db
             // The base stores server, database, user and password; KillRemoteConn reuses them.
             base.InitDb(strServer, strDbName, strUser, strPswd);
             // ConnectionString can only be changed while closed, so an open connection is closed
-            // first.
+            // first; closing ends a pending transaction.
             if (IsOpened) { m_dbOleConn.Close(); }
+            Trans = null;
             if (OpenDb(m_dbOleConn, strServer, strDbName, strUser, strPswd))
             {
                 Console.WriteLine(@"连接数据库成功。。。。");
@@ -100,6 +101,7 @@ namespace ZalneNex.Db
             m_strDbName = strDataSource;
             m_strPswd = strPswd;
             if (IsOpened) { m_dbOleConn.Close(); }
+            Trans = null;
             if (OpenDb(m_dbOleConn, strDataSource, strPswd))
             {
                 Console.WriteLine(@"连接数据库成功。。。。");
@@ -169,6 +171,8 @@ namespace ZalneNex.Db
                 m_dbOleConn.Close();
                 Console.WriteLine(@"关闭数据库！");
             }
+            // Closing ends a pending transaction.
+            Trans = null;
             // Returns true even when the connection was already closed.
             return true;
         }
@@ -203,7 +207,8 @@ namespace ZalneNex.Db
                     {
                         short nSpid = dbRead.GetInt16(0);
                         string strNetLibary = dbRead.GetString(1).ToLower();
-                        dicSpid.Add(nSpid, strNetLibary);
+                        // A session running in parallel has a row per worker, all with its spid.
+                        dicSpid[nSpid] = strNetLibary;
                     }
                     dbRead.Close();
                     dbCmd.Parameters.Clear();
@@ -284,6 +289,7 @@ namespace ZalneNex.Db
                 try
                 {
                     var adp = new System.Data.OleDb.OleDbDataAdapter(strSql, m_dbOleConn);
+                    if (IsTrans) { adp.SelectCommand.Transaction = Trans; }
                     System.Data.DataTable dtRs = new System.Data.DataTable();
                     adp.Fill(dtRs);
                     return dtRs;
@@ -321,6 +327,7 @@ namespace ZalneNex.Db
                 {
                     Console.WriteLine(@"Error_{0}", MethodBase.GetCurrentMethod().Name);
                     Console.WriteLine(@"{0}", e.Message);
+                    throw;
                 }
             }
             return null;
@@ -345,9 +352,10 @@ namespace ZalneNex.Db
                 {
                     Console.WriteLine(@"Error_{0}", MethodBase.GetCurrentMethod().Name);
                     Console.WriteLine(@"{0}", e.Message);
+                    throw;
                 }
             }
-            // 0 means both failure and no affected rows.
+            // 0 means the connection is not open; a failed statement throws.
             return 0;
         }
 
