@@ -191,8 +191,8 @@ MOVE '{4}_LOG' to '{3}'";
             {
                 strDestDir = strDestDir.TrimEnd('\\');
                 //创建连接对象
-                string strConn = string.Format("server={0};Initial catalog={1};user ID={2};password={3};",
-                    strServer, "master", strUser, strPswd);
+                string strConn = new DbConnectionStringBuilder { { "server", strServer }, { "Initial catalog", "master" },
+                    { "user ID", strUser }, { "password", strPswd } }.ConnectionString;
                 conn = new SqlConnection(strConn);
                 conn.Open();
 

@@ -1,4 +1,5 @@
 using System;
+using System.Data.Common;
 using System.Data.OleDb;
 
 namespace ZalneNex.Db
@@ -40,21 +41,20 @@ namespace ZalneNex.Db
 
         public static string GetOleDbSqlConnString(string ip, string dbName, string user, string pswd)
         {
-            // Values are inserted as they are; a ';' inside any value would split the connection
-            // string.
-            string connStr = string.Format("Provider=SQLOLEDB.1;Data Source={0};Initial Catalog={1};User ID={2};Password={3};", ip, dbName, user, pswd);
+            // The builder quotes a value holding ';' or quotes, so it stays one value.
+            string connStr = new DbConnectionStringBuilder { { "Provider", "SQLOLEDB.1" }, { "Data Source", ip }, { "Initial Catalog", dbName }, { "User ID", user }, { "Password", pswd } }.ConnectionString;
             return connStr;
         }
         public static string GetSqlConnString(string ip, string dbName, string user, string pswd)
         {
             // Asynchronous Processing=true permits async command execution with SqlClient.
-            string connStr = string.Format("Data Source={0};Initial Catalog={1};User ID={2};Password={3};Asynchronous Processing=true", ip, dbName, user, pswd);
+            string connStr = new DbConnectionStringBuilder { { "Data Source", ip }, { "Initial Catalog", dbName }, { "User ID", user }, { "Password", pswd }, { "Asynchronous Processing", "true" } }.ConnectionString;
             return connStr;
         }
         
         public static string GetAccessConnString(string path, string pswd)
         {
-            string connStr = string.Format("Provider=Microsoft.Jet.OLEDB.4.0;Data Source={0};Jet OLEDB:Database Password={1};", path, pswd);
+            string connStr = new DbConnectionStringBuilder { { "Provider", "Microsoft.Jet.OLEDB.4.0" }, { "Data Source", path }, { "Jet OLEDB:Database Password", pswd } }.ConnectionString;
             return connStr;
         }
 

@@ -117,10 +117,7 @@ namespace ZalneNex.Db
         public bool OpenDb(OleDbConnection conn, string strServer, string strDbName, string strUser, string strPswd)
         {
             // SQL Server through the SQLOLEDB provider with a SQL login.
-            string m_strConn = "Provider=SQLOLEDB.1;Data Source=" + strServer + ";";
-            m_strConn = m_strConn + "Initial Catalog=" + strDbName + ";";
-            m_strConn = m_strConn + "User ID=" + strUser + ";";
-            m_strConn = m_strConn + "Password=" + strPswd + ";";
+            string m_strConn = GetOleDbSqlConnString(strServer, strDbName, strUser, strPswd);
             conn.ConnectionString = m_strConn;
             try
             {
@@ -146,7 +143,7 @@ namespace ZalneNex.Db
         public bool OpenDb(OleDbConnection conn, string strDataSource, string strPswd)
         {
             // Jet provider for an Access file: a database password and the file's full path.
-            string m_strConn = string.Format(@"Provider=Microsoft.Jet.OLEDB.4.0;Jet OLEDB:Database Password={0};Data Source={1}",strPswd,strDataSource);
+            string m_strConn = GetAccessConnString(strDataSource, strPswd);
 
             conn.ConnectionString = m_strConn;
             try

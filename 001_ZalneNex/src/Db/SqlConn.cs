@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using System.Data;
+using System.Data.Common;
 using System.Data.SqlClient;
 using System.IO;
 using System.Net;
@@ -138,11 +139,11 @@ namespace ZalneNex.Db
             string strConn = "";
             if (bLocal)     // 本机
             {
-                strConn = string.Format("server={0};Initial catalog={1};Connection Timeout={2};Integrated Security=True", strServer, strDbName, ConnectionTimeout);
+                strConn = new DbConnectionStringBuilder { { "server", strServer }, { "Initial catalog", strDbName }, { "Connection Timeout", ConnectionTimeout }, { "Integrated Security", "True" } }.ConnectionString;
             }
             else
             {
-                strConn = string.Format("server={0};Initial catalog={1};user ID={2};password={3};Connection Timeout={4}", strServer, strDbName, strUser, strPswd, ConnectionTimeout);
+                strConn = new DbConnectionStringBuilder { { "server", strServer }, { "Initial catalog", strDbName }, { "user ID", strUser }, { "password", strPswd }, { "Connection Timeout", ConnectionTimeout } }.ConnectionString;
             }
 
             try
@@ -347,11 +348,11 @@ namespace ZalneNex.Db
 
                 if (bLocal)     // 本机
                 {
-                    strConnDesc = string.Format("server={0};Initial catalog={1};Connection Timeout={2};Integrated Security=True", strServer, "master", ConnectionTimeout);
+                    strConnDesc = new DbConnectionStringBuilder { { "server", strServer }, { "Initial catalog", "master" }, { "Connection Timeout", ConnectionTimeout }, { "Integrated Security", "True" } }.ConnectionString;
                 }
                 else
                 {
-                    strConnDesc = string.Format("server={0};Initial catalog={1};user ID={2};password={3};", strServer, "master", strUser, strPswd);
+                    strConnDesc = new DbConnectionStringBuilder { { "server", strServer }, { "Initial catalog", "master" }, { "user ID", strUser }, { "password", strPswd } }.ConnectionString;
                 }
 
                 conn = new SqlConnection(strConnDesc);
@@ -426,11 +427,11 @@ MOVE @dataName to @dataFile, MOVE @logName to @logFile";
 
                 if (bLocal)     // 本机
                 {
-                    strConnDesc = string.Format("server={0};Initial catalog={1};Connection Timeout={2};Integrated Security=True", strServer, "master", ConnectionTimeout);
+                    strConnDesc = new DbConnectionStringBuilder { { "server", strServer }, { "Initial catalog", "master" }, { "Connection Timeout", ConnectionTimeout }, { "Integrated Security", "True" } }.ConnectionString;
                 }
                 else
                 {
-                    strConnDesc = string.Format("server={0};Initial catalog={1};user ID={2};password={3};", strServer, "master", strUser, strPswd);
+                    strConnDesc = new DbConnectionStringBuilder { { "server", strServer }, { "Initial catalog", "master" }, { "user ID", strUser }, { "password", strPswd } }.ConnectionString;
                 }
 
                 conn = new SqlConnection(strConnDesc);
@@ -1285,11 +1286,11 @@ use {0}
             string strConn = "";
             if (bLocal)     // 本机
             {
-                strConn = string.Format("server={0};Initial catalog={1};Connection Timeout={2};Integrated Security=True", strServer, strDbName, ConnectionTimeout);
+                strConn = new DbConnectionStringBuilder { { "server", strServer }, { "Initial catalog", strDbName }, { "Connection Timeout", ConnectionTimeout }, { "Integrated Security", "True" } }.ConnectionString;
             }
             else
             {
-                strConn = string.Format("server={0};Initial catalog={1};user ID={2};password={3};Connection Timeout={4}", strServer, strDbName, strUser, strPswd, ConnectionTimeout);
+                strConn = new DbConnectionStringBuilder { { "server", strServer }, { "Initial catalog", strDbName }, { "user ID", strUser }, { "password", strPswd }, { "Connection Timeout", ConnectionTimeout } }.ConnectionString;
             }
 
             try
