@@ -86,6 +86,13 @@ namespace ZalneNex.Tests
             Assert.False(sql.IsInTrans);
             Assert.Equal(1, sql.ExecuteNonQuery("insert into t(v) values(@v)", new SqlParameter("@v", "c")));
             Assert.True(sql.Commit());
+
+            // A record deleted inside a transaction comes back with the rollback.
+            sql.BeginTrans();
+            int id = sql.GetRecordID("t", "v", "c");
+            Assert.True(sql.DeleteRecordByID("t", id));
+            Assert.True(sql.Rollback());
+            Assert.True(sql.IsIDExist("t", id));
         }
 
         [Fact]

@@ -1060,7 +1060,7 @@ use {0}
         /// </summary>
         public bool DeleteRecordByID(string tableName, int nID)
         {
-            return DeleteRecordByID(m_connection, tableName, nID);
+            return DeleteRecordByID(m_connection, tableName, nID, m_trans);
         }
 
         /// <summary>
@@ -1090,7 +1090,7 @@ use {0}
             return null;
         }
 		
-		public static bool DeleteRecordByID(SqlConnection conn, string tableName, int nID)
+		public static bool DeleteRecordByID(SqlConnection conn, string tableName, int nID, SqlTransaction trans = null)
         {
             if (conn.State == ConnectionState.Open)
             {
@@ -1098,6 +1098,7 @@ use {0}
                 try
                 {
                     SqlCommand cmd = conn.CreateCommand();
+                    cmd.Transaction = trans;
                     cmd.CommandText = strSql;
                     cmd.CommandTimeout = CommandTimeout;
 
