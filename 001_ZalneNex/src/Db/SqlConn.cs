@@ -490,7 +490,7 @@ EXEC sp_attach_db @dbname = @name,
                 Dictionary<Int16, string> dict = new Dictionary<Int16, string>();
                 using (SqlConnection conn = new SqlConnection())
                 {
-                    if (OpenNewDb(conn, m_strServer, m_strDbName, m_strUser, m_strPswd, false) == null)
+                    if (OpenNewDb(conn, m_strServer, m_strDbName, m_strUser, m_strPswd, m_bLocal) == null)
                     {
                         return false;
                     }
