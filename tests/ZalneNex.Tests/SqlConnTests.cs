@@ -114,6 +114,13 @@ namespace ZalneNex.Tests
                 Assert.True(SqlConn.ChangeConnection(true, null, null));
                 Assert.Same(own, SqlConn.Instance.Connection);
                 Assert.NotNull(SqlConn.Instance.ExecuteForTable("select v from t"));
+
+                // A transaction begun since the last swap is back after the next one.
+                sql.BeginTrans();
+                Assert.True(SqlConn.ChangeConnection(false, other, null));
+                Assert.True(SqlConn.ChangeConnection(true, null, null));
+                Assert.Equal(1, sql.ExecuteNonQuery("insert into t values(1)"));
+                Assert.True(sql.Rollback());
             }
             copy.CloseDb();
             Assert.False(copy.IsOpened);

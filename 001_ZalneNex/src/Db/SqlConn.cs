@@ -89,6 +89,7 @@ namespace ZalneNex.Db
                 {
                     m_instance.Connection = m_InitSqlConnection;
                     m_instance.m_trans = m_InitTrans;
+                    m_InitSqlConnection = null;
                 }
                 else
                 {
