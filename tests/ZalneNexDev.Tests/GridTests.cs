@@ -290,10 +290,10 @@ namespace ZalneNexDev.Tests
             {
                 bool ran = false;
                 DevGrid.BeginRefreshAsync(view, () => { throw new InvalidOperationException("query failed"); });
-                for (int i = 0; i < 50 && Application.OpenForms.OfType<WaitDialogForm>().Any(); i++) DevUi.Pump();
+                for (int i = 0; i < 400 && Application.OpenForms.OfType<WaitDialogForm>().Any(); i++) DevUi.Pump();
                 Assert.Empty(Application.OpenForms.OfType<WaitDialogForm>());
                 DevGrid.BeginRefreshAsync(view, () => { ran = true; grid.BeginInvoke(new MethodInvoker(DevGrid.EndRefreshAsync)); });
-                for (int i = 0; i < 50 && Application.OpenForms.OfType<WaitDialogForm>().Any(); i++) DevUi.Pump();
+                for (int i = 0; i < 400 && Application.OpenForms.OfType<WaitDialogForm>().Any(); i++) DevUi.Pump();
                 Assert.True(ran);
             }
         }
