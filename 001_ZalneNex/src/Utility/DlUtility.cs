@@ -450,7 +450,7 @@ namespace ZalneNex.Utility
         static extern bool CloseClipboard();
 
         [DllImport("user32.dll")]
-        static extern bool SetClipboardData(uint uFormat, IntPtr data);
+        static extern IntPtr SetClipboardData(uint uFormat, IntPtr data);
 
         /// <summary>
         /// CF_UNICODETEXT is the standard Windows clipboard format for UTF-16 text, which matches
@@ -466,7 +466,7 @@ namespace ZalneNex.Utility
             }
             IntPtr hGlobal = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(text);
 
-            bool bSet = SetClipboardData(CF_UNICODETEXT, hGlobal);
+            bool bSet = SetClipboardData(CF_UNICODETEXT, hGlobal) != IntPtr.Zero;
             // The clipboard owns the memory only when it took the data.
             if (!bSet) System.Runtime.InteropServices.Marshal.FreeHGlobal(hGlobal);
             CloseClipboard();
