@@ -67,7 +67,7 @@ namespace ZalneNexDev.Tests
         }
     }
 
-    /// <summary>Job 17: Dev message boxes, XmlHelp/HelpInfo, BackWorker.</summary>
+    /// <summary>Dev message boxes, XmlHelp/HelpInfo, BackWorker.</summary>
     public class DevMsgHelpTests
     {
         [Fact]

@@ -15,7 +15,7 @@ using FormatType = ZalneNex.Dev.DevDateEdit.FormatType;
 
 namespace ZalneNexDev.Tests
 {
-    /// <summary>Job 22: DevDateEdit, DevButtonEditFinder, DevFunc edit checks, Round and wait dialogs.</summary>
+    /// <summary>DevDateEdit, DevButtonEditFinder, DevFunc edit checks, Round and wait dialogs.</summary>
     public class EditorTests
     {
         static DateTime EndOfMonth(DateTime d) { return new DateTime(d.Year, d.Month, DateTime.DaysInMonth(d.Year, d.Month), 23, 59, 59); }

@@ -16,7 +16,7 @@ using ZalneNex.Dev.Utility;
 
 namespace ZalneNexDev.Tests
 {
-    /// <summary>Grid helpers (job 18) on a grid shown on a form under Xvfb; painting goes through DrawToBitmap.</summary>
+    /// <summary>Grid helpers on a grid shown on a form under Xvfb; painting goes through DrawToBitmap.</summary>
     public class GridTests
     {
         /// <summary>Reaches the grid's protected key and drag handlers as the keyboard and mouse would.</summary>

@@ -18,7 +18,7 @@ using ZalneNex.Dev;
 
 namespace ZalneNexDev.Tests
 {
-    /// <summary>Job 21: DevPrint over a grid and a tree (CUPS "PDF" is the default printer), localizers.</summary>
+    /// <summary>DevPrint over a grid and a tree (CUPS "PDF" is the default printer), localizers.</summary>
     public class PrintTests
     {
         static DataTable Table(int rows)

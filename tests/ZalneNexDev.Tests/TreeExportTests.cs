@@ -14,7 +14,7 @@ using ZalneNex.Dev;
 
 namespace ZalneNexDev.Tests
 {
-    /// <summary>Tree helpers (job 19) and Excel export through the save dialog (job 20) under Xvfb.</summary>
+    /// <summary>Tree helpers and Excel export through the save dialog under Xvfb.</summary>
     public class TreeExportTests
     {
         /// <summary>1 Root with children 2 A (child 4 A1) and 3 B; 5 Other is a second root.</summary>
