@@ -68,7 +68,7 @@ namespace ZalneNex.Db
             DbCommand cmd = Connection.CreateCommand();
             try
             {
-                ArrayList al = new ArrayList();
+                ArrayList arrSpid = new ArrayList();
 
                 string dbName = Connection.Database;
                 cmd.CommandText = string.Format("use master SELECT spid FROM sysprocesses,sysdatabases WHERE sysprocesses.dbid=sysdatabases.dbid AND sysdatabases.Name='{0}'", QuoteText(dbName));
@@ -76,11 +76,11 @@ namespace ZalneNex.Db
 
                 while (dr.Read())
                 {
-                    al.Add(dr.GetInt16(0));
+                    arrSpid.Add(dr.GetInt16(0));
                 }
                 dr.Close();
 
-                foreach (short id in al)
+                foreach (short id in arrSpid)
                 {
                     cmd.CommandText = "KILL " + id;
                     cmd.ExecuteNonQuery();
@@ -121,7 +121,7 @@ namespace ZalneNex.Db
         {
             try
             {
-                ArrayList al = new ArrayList();
+                ArrayList arrSpid = new ArrayList();
                 DbDataReader dr = null;
                 DbCommand cmd = Connection.CreateCommand();
                 string strSql;
@@ -134,11 +134,11 @@ namespace ZalneNex.Db
 
                 while (dr.Read())
                 {
-                    al.Add(dr.GetInt16(0));
+                    arrSpid.Add(dr.GetInt16(0));
                 }
                 dr.Close();
 
-                foreach (short pid in al)
+                foreach (short pid in arrSpid)
                 {
                     cmd.CommandText = "KILL " + pid.ToString();
                     cmd.ExecuteNonQuery();
@@ -251,7 +251,7 @@ QuoteName(strDbName), QuoteText(strSourceFileName), QuoteText(strDestDir), Quote
         public static List<string> ExecDosCmdInServer(string strDosCmd)
         {
             var rlt = new List<string>();
-            DbDataReader dr1 = null;
+            DbDataReader dr = null;
             string strSql = "";
             try
             {
@@ -270,14 +270,14 @@ select result from dos_result
 ";
                 strSql = string.Format(strSql, QuoteText(strDosCmd));
                 cmd.CommandText = strSql;
-                dr1 = cmd.ExecuteReader();
+                dr = cmd.ExecuteReader();
 
-                while (dr1.Read())
+                while (dr.Read())
                 {
-                    rlt.Add(dr1[0].ToString());
+                    rlt.Add(dr[0].ToString());
                 }
 
-                dr1.Close();
+                dr.Close();
             }
             catch (Exception ex)
             {
@@ -285,7 +285,7 @@ select result from dos_result
             }
             finally
             {
-                dr1?.Close();
+                dr?.Close();
             }
             return rlt;
         }

@@ -42,20 +42,17 @@ namespace ZalneNex.Db
         public static string GetOleDbSqlConnString(string ip, string dbName, string user, string pswd)
         {
             // The builder quotes a value holding ';' or quotes, so it stays one value.
-            string connStr = new DbConnectionStringBuilder { { "Provider", "SQLOLEDB.1" }, { "Data Source", ip }, { "Initial Catalog", dbName }, { "User ID", user }, { "Password", pswd } }.ConnectionString;
-            return connStr;
+            return new DbConnectionStringBuilder { { "Provider", "SQLOLEDB.1" }, { "Data Source", ip }, { "Initial Catalog", dbName }, { "User ID", user }, { "Password", pswd } }.ConnectionString;
         }
         public static string GetSqlConnString(string ip, string dbName, string user, string pswd)
         {
             // Asynchronous Processing=true permits async command execution with SqlClient.
-            string connStr = new DbConnectionStringBuilder { { "Data Source", ip }, { "Initial Catalog", dbName }, { "User ID", user }, { "Password", pswd }, { "Asynchronous Processing", "true" } }.ConnectionString;
-            return connStr;
+            return new DbConnectionStringBuilder { { "Data Source", ip }, { "Initial Catalog", dbName }, { "User ID", user }, { "Password", pswd }, { "Asynchronous Processing", "true" } }.ConnectionString;
         }
         
         public static string GetAccessConnString(string path, string pswd)
         {
-            string connStr = new DbConnectionStringBuilder { { "Provider", "Microsoft.Jet.OLEDB.4.0" }, { "Data Source", path }, { "Jet OLEDB:Database Password", pswd } }.ConnectionString;
-            return connStr;
+            return new DbConnectionStringBuilder { { "Provider", "Microsoft.Jet.OLEDB.4.0" }, { "Data Source", path }, { "Jet OLEDB:Database Password", pswd } }.ConnectionString;
         }
 
         /// <summary>

@@ -117,8 +117,8 @@ namespace ZalneNex.Db
         public bool OpenDb(OleDbConnection conn, string strServer, string strDbName, string strUser, string strPswd)
         {
             // SQL Server through the SQLOLEDB provider with a SQL login.
-            string m_strConn = GetOleDbSqlConnString(strServer, strDbName, strUser, strPswd);
-            conn.ConnectionString = m_strConn;
+            string strConn = GetOleDbSqlConnString(strServer, strDbName, strUser, strPswd);
+            conn.ConnectionString = strConn;
             try
             {
                 conn.Open();
@@ -143,9 +143,9 @@ namespace ZalneNex.Db
         public bool OpenDb(OleDbConnection conn, string strDataSource, string strPswd)
         {
             // Jet provider for an Access file: a database password and the file's full path.
-            string m_strConn = GetAccessConnString(strDataSource, strPswd);
+            string strConn = GetAccessConnString(strDataSource, strPswd);
 
-            conn.ConnectionString = m_strConn;
+            conn.ConnectionString = strConn;
             try
             {
                 conn.Open();

@@ -501,13 +501,13 @@ EXEC sp_attach_db @dbname = @name,
                     cmd.CommandText = "use master SELECT spid,net_library FROM sysprocesses,sysdatabases WHERE sysprocesses.dbid=sysdatabases.dbid AND sysdatabases.Name=@name";
                     cmd.Parameters.AddWithValue("@name", m_strDbName ?? "");
                     dr = cmd.ExecuteReader();
-                    Int16 nTemp;
-                    string str;
+                    Int16 nSpid;
+                    string strNetLibrary;
                     while (dr.Read())
                     {
-                        nTemp = dr.GetInt16(0);
-                        str = dr.GetString(1).ToLower();
-                        dict[nTemp] = str;
+                        nSpid = dr.GetInt16(0);
+                        strNetLibrary = dr.GetString(1).ToLower();
+                        dict[nSpid] = strNetLibrary;
                     }
 
                     dr.Close();
@@ -999,10 +999,10 @@ use {0}
                     cmd.CommandTimeout = CommandTimeout;
                     cmd.Parameters.AddWithValue("@value", strValue ?? "");
 
-                    int i = (int)cmd.ExecuteScalar();
+                    int nCount = (int)cmd.ExecuteScalar();
                     cmd.Dispose();
 
-                    return i;
+                    return nCount;
                 }
                 catch (Exception ex)
                 {
@@ -1132,10 +1132,10 @@ use {0}
                         cmd.CommandTimeout = CommandTimeout;
                         cmd.Parameters.AddWithValue("?", strValue ?? "");
 
-                        int i = (int)cmd.ExecuteScalar();
+                        int nCount = (int)cmd.ExecuteScalar();
                         cmd.Dispose();
 
-                        return i != 0;
+                        return nCount != 0;
                     }
                 }
                 catch (Exception ex)
@@ -1264,11 +1264,11 @@ use {0}
                     cmd.CommandText = string.Format("select count({0}{1}) from {2}", bDistinct ? "DISTINCT " : "", strField.Length > 0 ? strField : "*", strTable);
                     cmd.CommandTimeout = CommandTimeout;
 
-                    int i = (int)cmd.ExecuteScalar();
+                    int nCount = (int)cmd.ExecuteScalar();
 
                     cmd.Dispose();
 
-                    return i;
+                    return nCount;
                 }
                 catch (Exception ex)
                 {
