@@ -270,8 +270,7 @@ namespace ZalneNex.Utility
        static public string GetIndex()
        {
            // The counter starts at 0 and increases by one per call for the life of the process.
-           string strIndex = string.Format("[{0}] ",m_nIndex++);
-           return strIndex;
+           return string.Format("[{0}] ",m_nIndex++);
        }
    }
 
@@ -312,14 +311,14 @@ namespace ZalneNex.Utility
             string sec = "location-" + name;
             if (location)
             {
-                int left = IniEx.IniReadInt(sec, "left", -1);
+                int nPos = IniEx.IniReadInt(sec, "left", -1);
                 // Only positive coordinates are applied, so a stored 0, a negative value or a
                 // missing key leaves the form's own position.
-                if (left != -1 && left > 0)
-                    form.Left = left;
-                left = IniEx.IniReadInt(sec, "top", -1);
-                if (left != -1 && left > 0)
-                    form.Top = left;
+                if (nPos != -1 && nPos > 0)
+                    form.Left = nPos;
+                nPos = IniEx.IniReadInt(sec, "top", -1);
+                if (nPos != -1 && nPos > 0)
+                    form.Top = nPos;
             }
 
             if (length)
@@ -327,12 +326,12 @@ namespace ZalneNex.Utility
                 // The value 101 is the "no value" marker. Anything missing, non-numeric, or
                 // outside 100 to 10000 comes back as 101 and is not applied. For example, width=50
                 // leaves the width unchanged, and so would a stored 101.
-                int width = IniEx.IniReadInt(sec, "width", 101,100,10000);
-                if (width != 101)
-                    form.Width = width;
-                width = IniEx.IniReadInt(sec, "Height", 101,100,10000);
-                if (width != 101)
-                    form.Height = width;
+                int nSize = IniEx.IniReadInt(sec, "width", 101,100,10000);
+                if (nSize != 101)
+                    form.Width = nSize;
+                nSize = IniEx.IniReadInt(sec, "Height", 101,100,10000);
+                if (nSize != 101)
+                    form.Height = nSize;
             }
         }
 
@@ -610,7 +609,7 @@ namespace ZalneNex.Utility
            /// <summary>
            /// This is replaced by the hotkey id in the constructor.
            /// </summary>
-           private int m_WParam = 10000;
+           private int m_WParam = BASE_ID_NUMBER;
 
 
            public HotKeyWndProc(IntPtr nHandle, int nID, delegateHotKey onHotKey)
@@ -651,21 +650,21 @@ namespace ZalneNex.Utility
        /// anywhere in the session.
        /// </summary>
        public delegate void Func(long nIdle);
-       Func q;
+       Func m_onIdle;
        public event Func OnIdle
        {
-           // Add and remove are synchronized because the background thread reads q while callers
+           // Add and remove are synchronized because the background thread reads m_onIdle while callers
            // may subscribe.
            [MethodImpl(MethodImplOptions.Synchronized)]
            add
            {
-               q += value;
+               m_onIdle += value;
            }
 
            [MethodImpl(MethodImplOptions.Synchronized)]
            remove
            {
-               q -= value;
+               m_onIdle -= value;
            }
        }
 
@@ -676,7 +675,7 @@ namespace ZalneNex.Utility
        /// </summary>
        public DlIdle(Func onIdle)
        {
-           q = onIdle;
+           m_onIdle = onIdle;
            Thread thread = new Thread(new ThreadStart(OnThread));
            thread.IsBackground = true;
            thread.Start();
@@ -690,11 +689,11 @@ namespace ZalneNex.Utility
                DateTime dt = DateTime.Now;
                // 10,000,000 ticks make one second. dStart starts at 0, so the first callback fires
                // on the first pass.
-               if (dt.Ticks - dStart > 10000000)// 1毫秒=10000；1秒=10000000，
+               if (dt.Ticks - dStart > TimeSpan.TicksPerSecond)// 1毫秒=10000；1秒=10000000，
                {
                    dStart = DateTime.Now.Ticks;
                    long nTime = GetLastInputTime();
-                   Func h = q;
+                   Func h = m_onIdle;
                    if (h != null) h(nTime);
                }
                // Sleeping for 1 ms keeps the loop from spinning hot between the once-a-second
