@@ -69,8 +69,7 @@ namespace ZalneNex.MelbeTor
                         break;
                     }
                 }
-                Control parent = current.Parent;
-                current = parent;
+                current = current.Parent;
             }
             while (current != null);
 

@@ -275,15 +275,15 @@ namespace ZalneNex.MelbeTor
                 else if (c == '\'') { sbText.Append("''"); }
                 else { sbText.Append(c); }
             }
-            string tempstr = "";
+            string strFilter = "";
             foreach (string s in m_aryQueryField)
             {
-                if (tempstr != "") { tempstr += "or "; }
+                if (strFilter != "") { strFilter += "or "; }
                 // Example: text "ab" with the default fields gives "名称 like '%ab%' or 简拼 like
                 // '%ab%' ".
-                tempstr += string.Format("{0} like '%{1}%' ", s, sbText.ToString());
+                strFilter += string.Format("{0} like '%{1}%' ", s, sbText.ToString());
             }
-            return tempstr;
+            return strFilter;
         }
 
         /// <summary>

@@ -114,11 +114,11 @@ namespace ZalneNex.Utility
                 default:
                     // Any other type returns parallel ports first, then serial ports, in one
                     // array.
-                    string[] SSS = ListPorts(1);
-                    string[] COM = ListPorts(2);
-                    string[] strBoth = new string[SSS.Length + COM.Length];
-                    SSS.CopyTo(strBoth, 0);
-                    COM.CopyTo(strBoth, SSS.Length);
+                    string[] strParallelPorts = ListPorts(1);
+                    string[] strSerialPorts = ListPorts(2);
+                    string[] strBoth = new string[strParallelPorts.Length + strSerialPorts.Length];
+                    strParallelPorts.CopyTo(strBoth, 0);
+                    strSerialPorts.CopyTo(strBoth, strParallelPorts.Length);
                     return strBoth;
             }
             RegistryKey rkConn = null;

@@ -243,8 +243,7 @@ namespace ZalneNex.Utility
             get
             {
                 Version ver = Assembly.GetEntryAssembly().GetName().Version;
-                string strEdition = string.Format("{0}.{1}.{2}.{3}", ver.Major, ver.Minor, ver.Build, ver.MinorRevision.ToString("0000"));
-                return strEdition;
+                return string.Format("{0}.{1}.{2}.{3}", ver.Major, ver.Minor, ver.Build, ver.MinorRevision.ToString("0000"));
             }
         }
     }

@@ -21,8 +21,7 @@ namespace ZalneNex.Utility {
 			try {
 				MemoryStream ms = new MemoryStream(data);
 				// GDI+ may need the source stream for the image's lifetime, so it is left open.
-				Image img = Image.FromStream(ms);
-				return img;
+				return Image.FromStream(ms);
 			} catch (Exception exception) {
 				PublicFunc.ShowLog(exception, MethodInfo.GetCurrentMethod());
 			}

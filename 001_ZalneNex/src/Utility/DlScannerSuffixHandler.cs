@@ -49,8 +49,7 @@ namespace ZalneNex.Utility {
 			if (listKey.Count <= 0) {
 				return null;
 			}
-			DlScannerSuffixHandler obj = new DlScannerSuffixHandler(form, text, listKey, interval);
-			return obj;
+			return new DlScannerSuffixHandler(form, text, listKey, interval);
 		}
 
 		public DlScannerSuffixHandler() {

@@ -257,8 +257,7 @@ namespace ZalneNex.Utility
         {
             string regex = @"^(\d{1,2}|1\d\d|2[0-4]\d|25[0-5])\.(\d{1,2}|1\d\d|2[0-4]\d|25[0-5])\.(\d{1,2}|1\d\d|2[0-4]\d|25[0-5])\.(\d{1,2}|1\d\d|2[0-4]\d|25[0-5])$";
             //分为四段，每段为0-255
-            bool flag = System.Text.RegularExpressions.Regex.IsMatch(strIn, regex);
-            return flag;
+            return System.Text.RegularExpressions.Regex.IsMatch(strIn, regex);
         }
         /// <summary>
         /// 得到某个网页的内容

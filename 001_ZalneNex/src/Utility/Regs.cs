@@ -323,8 +323,7 @@ namespace ZalneNex.Utility
             int Result = Regs.ReadItem(Registry.LocalMachine, @"SYSTEM\CurrentControlSet\Control\Lsa\FipsAlgorithmPolicy", "Enabled", ref Value);
             if (Result != 0) return true;
             if (Value == "0") return true;
-            bool Ret = Regs.WriteItem(Registry.LocalMachine, @"SYSTEM\CurrentControlSet\Control\Lsa\FipsAlgorithmPolicy", "Enabled", 0, RegistryValueKind.DWord);
-            return Ret;
+            return Regs.WriteItem(Registry.LocalMachine, @"SYSTEM\CurrentControlSet\Control\Lsa\FipsAlgorithmPolicy", "Enabled", 0, RegistryValueKind.DWord);
         }
     }
 }

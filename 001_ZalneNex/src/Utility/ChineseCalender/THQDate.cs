@@ -202,13 +202,13 @@ namespace ZalneNex.Utility.ChineseCalender
 			if( NongliNum <= ( CnMonDays[0] - CNBeginDay )) 
 			{ 
 				//判断是不是上一年传过来的:
-				int nPre1901 = dt.Year-1;
+				int nPrevYear = dt.Year-1;
 				// Recursive call on 31 December of the year before. It only checks whether that
 				// day was in a leap month, so the month keeps its negative sign across the year
 				// boundary. It recurses at most one level deep here because 31 December is past
 				// this branch.
 				if( dt.Year>1901 && 
-					CnDateOfDate( new DateTime(nPre1901,12,31) ) <0 )
+					CnDateOfDate( new DateTime(nPrevYear,12,31) ) <0 )
 					tmp = -1 * CnMonthData[0];
 				else
 					tmp = CnMonthData[0]; 
@@ -217,18 +217,18 @@ namespace ZalneNex.Utility.ChineseCalender
 			}
 			else
 			{ 
-				int num = CnMonDays[0] - CNBeginDay; 
+				int nDaySum = CnMonDays[0] - CNBeginDay; 
 				tmp = 1; 
 				// Walks forward through whole months until the remaining days fit inside the
 				// current month.
-				while( num < NongliNum && num + CnMonDays[tmp] < NongliNum) 
+				while( nDaySum < NongliNum && nDaySum + CnMonDays[tmp] < NongliNum) 
 				{ 
-					num += CnMonDays[tmp]; 
+					nDaySum += CnMonDays[tmp]; 
 					tmp ++; 
 				} 
 				
 				tmp = CnMonthData[tmp]; 
-				NongliNum -= num; 
+				NongliNum -= nDaySum; 
 			} 
 		
 			// Packed result: month * 100 + day, with a negative sign for a leap month. For
@@ -901,9 +901,8 @@ namespace ZalneNex.Utility.ChineseCalender
 		static public string ShowFullString()
 		{
 			var thq = new THQDate();
-			string sStr = string.Format( "农历 {0} {1} {2}", thq.CNDate,thq.LongCNWeek,
+			return string.Format( "农历 {0} {1} {2}", thq.CNDate,thq.LongCNWeek,
 										thq.Date.ToString( "yyyy-MM-dd HH:mm:ss" ) );
-			return sStr;
 		}
 
 		/// <summary>
@@ -913,9 +912,8 @@ namespace ZalneNex.Utility.ChineseCalender
 		static public string ShowFullString2()
 		{
 			var thq = new THQDate();
-			string sStr = string.Format( "{0} {1} 农历 {2} 当前时间:{3}",thq.Date.ToString("yyyy年MM月dd日"),thq.LongCNWeek,thq.CNDate,
+			return string.Format( "{0} {1} 农历 {2} 当前时间:{3}",thq.Date.ToString("yyyy年MM月dd日"),thq.LongCNWeek,thq.CNDate,
 										thq.Date.ToString( "HH:mm:ss" ) );
-			return sStr;
 		}
 
 		/// <summary>
@@ -925,9 +923,8 @@ namespace ZalneNex.Utility.ChineseCalender
 		static public string ShowFullString2( DateTime dtNow )
 		{
 			var thq = new THQDate(dtNow);
-			string sStr = string.Format( "{0} {1} 农历 {2} 当前时间:{3}",dtNow.ToString("yyyy年MM月dd日"),thq.LongCNWeek,thq.CNDate,
+			return string.Format( "{0} {1} 农历 {2} 当前时间:{3}",dtNow.ToString("yyyy年MM月dd日"),thq.LongCNWeek,thq.CNDate,
 										dtNow.ToString( "HH:mm:ss" ) );
-			return sStr;
 		}
 
 		#region 公历、农历互相转换的方法------------------------------------
@@ -1116,12 +1113,12 @@ namespace ZalneNex.Utility.ChineseCalender
 		{
 			// Gregorian month lengths, where February has 29 days when y is divisible by 4 but not
 			// by 100, or by 400.
-			int[] used = new int[12] { 31, y % 4 == 0
+			int[] arrMonthDays = new int[12] { 31, y % 4 == 0
 				&& y % 100 != 0 || y % 400 == 0 ? 29 : 28, 31, 30, 31, 30, 31,
 				31, 30, 31, 30, 31 };
-			// The month is checked before used[m - 1] is indexed, so a month out of range returns
+			// The month is checked before arrMonthDays[m - 1] is indexed, so a month out of range returns
 			// false without throwing.
-			return (m >= 1 && m <= 12 && d >= 1 && d <= used[m - 1]);
+			return (m >= 1 && m <= 12 && d >= 1 && d <= arrMonthDays[m - 1]);
 		} 
 
 		/// <summary>
