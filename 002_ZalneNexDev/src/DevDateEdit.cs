@@ -103,8 +103,7 @@ namespace ZalneNex.Dev
                         // Keeps the time of day from before the popup and takes only the date
                         // picked in the calendar; the flag makes this run for the first change
                         // after a popup only.
-                        DateTime dt = new DateTime(dtNewValue.Year, dtNewValue.Month, dtNewValue.Day, oldValue.Hour, oldValue.Minute, oldValue.Second, oldValue.Millisecond);
-                        e.NewValue = dt;
+                        e.NewValue = new DateTime(dtNewValue.Year, dtNewValue.Month, dtNewValue.Day, oldValue.Hour, oldValue.Minute, oldValue.Second, oldValue.Millisecond);
                     }
                     catch (Exception ex)
                     {
@@ -443,10 +442,10 @@ namespace ZalneNex.Dev
                 case "This Quarter":
                     // Maps the current month to the first month of its quarter: months 1-3 give 1,
                     // 4-6 give 4, 7-9 give 7, 10-12 give 10.
-                    int nRow = (DateTime.Now.Month - 1) / 3 * 3 + 1;
+                    int nFirstMonth = (DateTime.Now.Month - 1) / 3 * 3 + 1;
                     // The month is inserted without zero padding, e.g. "2013-4-01"; DateTime.Parse
                     // reads it under the current culture.
-                    String strDate = DateTime.Now.ToString("yyyy-$$-01").Replace("$$", nRow.ToString());
+                    String strDate = DateTime.Now.ToString("yyyy-$$-01").Replace("$$", nFirstMonth.ToString());
 
                     m_dt1.EditValue = DateTime.Parse(strDate);
                     // The end is one second before the next quarter starts, e.g. 2013-04-01 gives

@@ -569,7 +569,7 @@ namespace ZalneNex.Dev
             }
             if (bBold)
             {
-                col1.AppearanceCell.Font = new Font("Tahoma", (float)9, FontStyle.Bold);
+                col1.AppearanceCell.Font = new Font("Tahoma", 9f, FontStyle.Bold);
                 col1.AppearanceCell.Options.UseFont = true;
             }
             gridView.Columns.Add(col1);
@@ -618,7 +618,7 @@ namespace ZalneNex.Dev
             }
             if (bBold)
             {
-                col1.AppearanceCell.Font = new Font("Tahoma", (float)9, FontStyle.Bold);
+                col1.AppearanceCell.Font = new Font("Tahoma", 9f, FontStyle.Bold);
                 col1.AppearanceCell.Options.UseFont = true;
             }
             // An explicit format overrides the currency format set for money columns;
@@ -797,7 +797,7 @@ namespace ZalneNex.Dev
         public static void SetCalcEditColor(CalcEdit calcEdit, System.Drawing.Color color)
         {
             calcEdit.ForeColor = color;
-            calcEdit.Properties.Appearance.Font = new Font("Tahoma", (float)9, FontStyle.Bold);
+            calcEdit.Properties.Appearance.Font = new Font("Tahoma", 9f, FontStyle.Bold);
             calcEdit.Properties.Appearance.Options.UseFont = true;
         }
         /// <summary>

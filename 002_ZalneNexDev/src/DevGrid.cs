@@ -83,8 +83,8 @@ namespace ZalneNex.Dev
         /// <param name="nTopRowIndex">刷新前滚动条位置</param>
         public static void EndRefresh(GridView gridView, int nFocusedRowHandle, int nTopRowIndex)
         {
-            int[] ints = gridView.GetSelectedRows();
-            foreach (int i in ints)
+            int[] nSelectedRows = gridView.GetSelectedRows();
+            foreach (int i in nSelectedRows)
             {
                 gridView.UnselectRow(i);//取消选择行
             }
@@ -165,8 +165,8 @@ namespace ZalneNex.Dev
         /// </summary>
         public static void EndRefreshAsync()
         {
-            int[] ints = m_gridView.GetSelectedRows();
-            foreach (int i in ints)
+            int[] nSelectedRows = m_gridView.GetSelectedRows();
+            foreach (int i in nSelectedRows)
             {
                 m_gridView.UnselectRow(i);//取消选择行
             }

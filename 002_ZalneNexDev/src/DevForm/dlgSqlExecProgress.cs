@@ -22,13 +22,13 @@ namespace ZalneNex.Dev.DevForm
 		public static bool Show(SqlExecWorkerBase sqlExec, bool bShowConfig)
 		{
 			dlgSqlExecProgress dlg = new dlgSqlExecProgress();
-			dlg.dlg = sqlExec;
+			dlg.m_sqlExec = sqlExec;
 			dlg.m_bShowConfig = bShowConfig;
 
 			bool bOK = dlg.ShowDialog() == DialogResult.OK;
 			// The worker can outlive the dialog, so the dialog's handler is taken off before the
 			// dialog and its timer are disposed.
-			sqlExec.PostMessageHandler -= new SqlExecWorkerBase.PostMessage(dlg.m_import_PostMessageHandler);
+			sqlExec.PostMessageHandler -= new SqlExecWorkerBase.PostMessage(dlg.m_sqlExec_PostMessageHandler);
 			dlg.m_timer.Dispose();
 			dlg.Dispose();
 			return bOK;
@@ -61,14 +61,14 @@ namespace ZalneNex.Dev.DevForm
 			this.labelControlConfig.Visible = this.m_bShowConfig;
 
 			// The handler is subscribed before Start so no early message is missed.
-			dlg.PostMessageHandler += new SqlExecWorkerBase.PostMessage(m_import_PostMessageHandler);
+			m_sqlExec.PostMessageHandler += new SqlExecWorkerBase.PostMessage(m_sqlExec_PostMessageHandler);
 
 			m_dtStart = DateTime.Now;
 			m_timer = new System.Windows.Forms.Timer();
 			m_timer.Interval = 100;
 			m_timer.Tick += new System.EventHandler(m_timer_Tick);
 			m_timer.Start();
-			dlg.Start();
+			m_sqlExec.Start();
 		}
 
 		private void panelControl1_MouseMove(object sender, MouseEventArgs e)
@@ -93,7 +93,7 @@ namespace ZalneNex.Dev.DevForm
 		System.Windows.Forms.Timer m_timer;
 		SqlExecWorkerBase.MsgStatus m_nStatus;
 		private bool m_bShowConfig;
-		private SqlExecWorkerBase dlg;
+		private SqlExecWorkerBase m_sqlExec;
 		void m_timer_Tick(object sender, EventArgs e)
 		{
 			TimeSpan totalTime = DateTime.Now.Subtract(m_dtStart);
@@ -113,7 +113,7 @@ namespace ZalneNex.Dev.DevForm
 			}
 		}
 
-		void m_import_PostMessageHandler(SqlExecWorkerBase.MsgInfo info)
+		void m_sqlExec_PostMessageHandler(SqlExecWorkerBase.MsgInfo info)
 		{
 			if (info.m_nStatus == SqlExecWorkerBase.MsgStatus.msRunning)
 			{
