@@ -132,8 +132,8 @@ typedef struct { uint32_t cbSize, dwTime; } LASTINPUTINFO;
 typedef struct { unsigned long window; int state, kind; unsigned long til_or_since, idle, eventMask; } XSSInfo;
 
 /* Last keyboard or mouse input of the X session (MIT-SCREEN-SAVER idle time), in milliseconds of
-   CLOCK_MONOTONIC, the clock of Mono's Environment.TickCount. Fails without a display. The display
-   stays open: a new connection counts as activity to the X server. */
+   CLOCK_MONOTONIC_COARSE, the clock of Mono's Environment.TickCount. Fails without a display.
+   The display stays open: a new connection counts as activity to the X server. */
 int GetLastInputInfo(LASTINPUTINFO *plii)
 {
     static void *dpy, *(*alloc)(void);
@@ -156,7 +156,7 @@ int GetLastInputInfo(LASTINPUTINFO *plii)
     }
     info = dpy ? alloc() : NULL;
     if (info && query(dpy, root(dpy), info)) {
-        clock_gettime(CLOCK_MONOTONIC, &ts);
+        clock_gettime(CLOCK_MONOTONIC_COARSE, &ts);
         plii->dwTime = (uint32_t)((uint64_t)ts.tv_sec * 1000 + ts.tv_nsec / 1000000 - info->idle);
         ok = 1;
     }
